@@ -1,0 +1,63 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Wraps the AudioSource on this GameObject; SoundManager creates one per sound.
+/// </summary>
+public class Sound : MonoBehaviour
+{
+    private    AudioSource    m_pSoundPlay;
+
+    private void Awake()
+    {
+        m_pSoundPlay = (AudioSource)transform.GetComponent<AudioSource>();
+
+    }
+    void Start ()
+    {
+       
+    }
+
+    void Update ()
+    {
+    }
+
+    public void Play(string str, bool bLoop = false)
+    {
+        AudioClip p = Resources.Load<AudioClip>(str);
+        m_pSoundPlay.clip = p;
+        m_pSoundPlay.Play();
+        m_pSoundPlay.loop = bLoop;
+        if (!bLoop)
+        {
+            // A non-looping sound destroys itself after 5 s whatever the clip length, so longer
+            // clips are cut off.
+            Destroy(gameObject, 5.0f);
+
+        }
+    }
+
+    private void OnDestroy()
+    {
+        // Removes this sound from SoundManager's list; the Instance check covers destruction when
+        // the manager is gone.
+        if (gameObject != null && HippieManager.Instance != null)
+        {
+            HippieManager.Instance.m_pSoundManager.StopSoundEffect(gameObject);
+        }
+    }
+
+    public void SetVolume(float fVolume)
+    {
+        m_pSoundPlay.volume = fVolume;
+    }
+
+    public void StopSound()
+    {
+        if (m_pSoundPlay)
+        {
+            m_pSoundPlay.Stop();
+        }
+    }
+
+}
