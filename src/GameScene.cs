@@ -321,8 +321,8 @@ public class GameScene : MonoBehaviour
     void AddPlayer()
     {
         string strTX = "触发:";
-        // The value from GetCurPlayer is replaced inside the loop before it is used.
-        int nLv = HippieManager.Instance.GetCurPlayer();
+        // Only whether a player is cached; nLv is replaced inside the loop before it is used.
+        int nLv = HippieManager.Instance.GetCurPlayer() ? 1 : 0;
         Transform pPlayer = transform.Find("Player");
         for (int i = 0; i < pPlayer.childCount; i++)
         {
