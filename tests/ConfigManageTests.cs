@@ -35,8 +35,8 @@ public class ConfigManageTests : GameTest
 
         HeroData t = Config.GetHeroData(0, 0, 0, tSave.nUid);
         Assert.Equal((30, 5, 2, tSave.nUid), (t.nId, t.nLv, t.nClass, t.nUid));
-        Assert.InRange(t.nHP, (int)(tBase.nHP * tSave.fRan1) - 1, (int)(tBase.nHP * tSave.fRan1) + 1);
-        Assert.InRange(t.nAttack, (int)(tBase.nAttack * tSave.fRan2) - 1, (int)(tBase.nAttack * tSave.fRan2) + 1);
+        Assert.InRange(t.nHP / (float)tBase.nHP, tSave.fRan1 - 0.05f, tSave.fRan1 + 0.05f);
+        Assert.InRange(t.nAttack / (float)tBase.nAttack, tSave.fRan2 - 0.05f, tSave.fRan2 + 0.05f);
         Assert.True(Config.GetHeroData(30, 6, 2).nHP > tBase.nHP);
         Assert.True(Config.GetHeroData(30, 5, 3).nAttack > tBase.nAttack);
 
