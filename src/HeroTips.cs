@@ -79,7 +79,7 @@ public class HeroTips : MonoBehaviour {
         strDes = string.Format(strDes
             , HippieManager.Instance.m_pConfigManage.m_vStr5H[nAttribute - 1]
             , HippieManager.Instance.m_pConfigManage.m_vStr5H[jz - 1]
-            , HippieManager.Instance.m_pConfigManage.m_vStr5H[nAttribute - 1]
+            , HippieManager.Instance.m_pConfigManage.m_vStr5H[kj - 1]
             , tCSVHaloData.strName
             , tCSVHaloData.strName
             , str);
@@ -116,7 +116,7 @@ public class HeroTips : MonoBehaviour {
     {
         // Reloads the hero by uid after an update. A uid of 0 means the hero is gone, so the panel
         // is left unchanged.
-        m_tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(3, 0, 0, m_tOneItemData.tHeroData.nUid, 0);
+        m_tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(3, 0, 0, 0, m_tOneItemData.tHeroData.nUid);
         if (m_tOneItemData.tHeroData.nUid > 0)
         {
             SetItemData(m_tOneItemData);

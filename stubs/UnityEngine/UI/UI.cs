@@ -31,7 +31,14 @@ namespace UnityEngine.UI
 {
     public class Text : MonoBehaviour
     {
-        public string text = "";
+        private string m_strText = "";
+
+        public string text
+        {
+            get { return m_strText; }
+            set { m_strText = value ?? ""; }
+        }
+
         public Color color = Color.white;
     }
 
