@@ -267,8 +267,6 @@ public class Boss : MonoBehaviour
         HippieManager.Instance.m_pSoundManager.PlaySoundEffect("Sound/UI/coin2");
         HippieManager.Instance.m_tPrewarData.tBossData.nCurHP -= nDamage;
         ObjectEventDispatcher.dispatcher.dispatchEvent(new UEvent("UI_HP_Boss", null), this);
-        // Death is checked before a heal's second addition, so a heal is judged on the first
-        // change alone.
         if (HippieManager.Instance.m_tPrewarData.tBossData.nCurHP <= 0)
         {
             m_bDead = true;
@@ -287,10 +285,8 @@ public class Boss : MonoBehaviour
         }
         else if (nDamage < 0 )
         {
+            // The heal was already added through the subtraction above.
             int nCalcDamage = Mathf.Abs(nDamage);
-            // A heal is applied a second time here: damage of -20 has already added 20 through the
-            // subtraction, so HP ends up +40 while the text shows +20.
-            HippieManager.Instance.m_tPrewarData.tBossData.nCurHP += nCalcDamage;
             strData = string.Format("恢复+{0}", nCalcDamage);
         }
         else if (nDamage == 0)

@@ -113,7 +113,7 @@ public class ConfigManage
     }
 
     /// <summary>
-    /// 关卡Boss：表格循环使用，每10关升一阶，最高7阶，天赋放在nHalon1
+    /// 关卡Boss：表格循环使用，等级即关卡，每10关升一阶，最高7阶，天赋放在nHalon1
     /// </summary>
     public HeroData GetBossData(int nStage)
     {
@@ -121,7 +121,7 @@ public class ConfigManage
         int nClass = Math.Min(7, (nStage - 1) / 10 + 1);
         HeroData tBoss = GetHeroData(int.Parse(v[1]), nStage, nClass);
         tBoss.nHalon1 = int.Parse(v[2]);
-        tBoss.nHP *= 3;
+        tBoss.nHP *= 2;
         tBoss.nCurHP = tBoss.nHP;
         return tBoss;
     }

@@ -78,7 +78,12 @@ namespace UnityEngine
 
     public static class Random
     {
-        public static System.Random s_pRandom = new System.Random();
+        private static System.Random s_pRandom = new System.Random();
+
+        public static void InitState(int seed)
+        {
+            s_pRandom = new System.Random(seed);
+        }
 
         public static int Range(int minInclusive, int maxExclusive)
         {
