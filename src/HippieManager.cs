@@ -284,6 +284,7 @@ public class HippieManager : MonoBehaviour
         {
             m_vNews.RemoveAt(0);
         }
+        ObjectEventDispatcher.dispatcher.dispatchEvent(new UEvent("UI_News"), this);
     }
 
     //bWin==true 胜利
