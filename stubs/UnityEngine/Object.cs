@@ -173,11 +173,6 @@ namespace UnityEngine
             return type == null ? null : m_vComponents.FirstOrDefault(c => !c.m_bDestroyed && type.IsInstanceOfType(c));
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return transform.GetComponentsInChildren<T>();
-        }
-
         public static GameObject Find(string name)
         {
             return Host.AllActive().FirstOrDefault(go => go.name == name);
@@ -218,11 +213,6 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             return m_pGameObject.GetComponent(type);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return transform.GetComponentsInChildren<T>();
         }
 
         // Engine components copy their own mutable state when a prefab is instantiated.
@@ -309,7 +299,7 @@ namespace UnityEngine
             }
         }
 
-        public new T[] GetComponentsInChildren<T>()
+        public T[] GetComponentsInChildren<T>()
         {
             List<T> v = new List<T>();
             Collect(this, v);

@@ -15,7 +15,7 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> s_vPrefabs = new Dictionary<string, Object>();
 
-        public static string Root
+        private static string Root
         {
             get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
         }
@@ -152,12 +152,6 @@ namespace UnityEngine
                 }
                 pValue = t == typeof(GameObject) ? p.gameObject : (object)p.GetComponent(t);
             }
-            else if (t == typeof(Color) || t == typeof(Vector3) || t == typeof(Vector2))
-            {
-                float[] vF = v.EnumerateArray().Select(x => x.GetSingle()).ToArray();
-                pValue = t == typeof(Color) ? new Color(vF[0], vF[1], vF[2], vF.Length > 3 ? vF[3] : 1)
-                    : t == typeof(Vector3) ? new Vector3(vF[0], vF[1], vF.Length > 2 ? vF[2] : 0) : (object)new Vector2(vF[0], vF[1]);
-            }
             else
             {
                 pValue = v.Deserialize(t, JsonUtility.Options(false));
@@ -251,7 +245,7 @@ namespace UnityEngine
     {
         internal static JsonSerializerOptions Options(bool bPretty)
         {
-            return new JsonSerializerOptions { IncludeFields = true, WriteIndented = bPretty, PropertyNameCaseInsensitive = true };
+            return new JsonSerializerOptions { IncludeFields = true, WriteIndented = bPretty };
         }
 
         public static string ToJson(object obj, bool prettyPrint = false)

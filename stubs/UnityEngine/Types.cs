@@ -21,7 +21,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Escape, Return, Space, Backspace
+        None, Escape
     }
 
     public static class Input
@@ -158,11 +158,6 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector2 v)
         {
             return new Vector3(v.x, v.y, 0);
-        }
-
-        public override string ToString()
-        {
-            return string.Format("({0:F2}, {1:F2})", x, y);
         }
     }
 
