@@ -20,52 +20,68 @@ public static class Program
         {
             string[] v = strLine.Trim().Split(' ', 2);
             string strArg = v.Length > 1 ? v[1].Trim() : "";
-            switch (v[0])
+            try
             {
-                case "wait":
-                    float fEnd = Time.time + float.Parse(strArg, CultureInfo.InvariantCulture);
-                    while (Time.time < fEnd - Time.deltaTime / 2)
-                    {
-                        Host.Frame();
-                        int nAhead = (int)((Time.time - fStart) * 1000 - pClock.ElapsedMilliseconds);
-                        if (nAhead > 0)
-                        {
-                            System.Threading.Thread.Sleep(nAhead);
-                        }
-                    }
-                    break;
-                case "click":
-                    if (!Scene.Click(strArg))
-                    {
-                        Console.WriteLine("no active button at " + strArg);
-                    }
-                    break;
-                case "key":
-                    Host.PressKey(Enum.Parse<KeyCode>(strArg));
-                    break;
-                case "focus":
-                    Host.SendAll("OnApplicationFocus", bool.Parse(strArg));
-                    break;
-                case "show":
-                    foreach (string strPath in strArg == "" ? new[] { "Canvas", "GameScene" } : new[] { strArg })
-                    {
-                        Transform t = Scene.Find(strPath);
-                        if (t == null)
-                        {
-                            Console.WriteLine("nothing at " + strPath);
-                        }
-                        else
-                        {
-                            Show(t, 0, !strPath.StartsWith("Canvas"));
-                        }
-                    }
-                    break;
-                case "":
-                    break;
-                default:
-                    Console.WriteLine("unknown command " + v[0]);
-                    break;
+                Run(v[0], strArg, pClock, fStart);
             }
+            catch (FormatException)
+            {
+                Console.WriteLine("cannot read " + strLine);
+            }
+        }
+    }
+
+    private static void Run(string strCommand, string strArg, Stopwatch pClock, float fStart)
+    {
+        switch (strCommand)
+        {
+            case "wait":
+                float fEnd = Time.time + float.Parse(strArg, CultureInfo.InvariantCulture);
+                while (Time.time < fEnd - Time.deltaTime / 2)
+                {
+                    Host.Frame();
+                    int nAhead = (int)((Time.time - fStart) * 1000 - pClock.ElapsedMilliseconds);
+                    if (nAhead > 0)
+                    {
+                        System.Threading.Thread.Sleep(nAhead);
+                    }
+                }
+                break;
+            case "click":
+                if (!Scene.Click(strArg))
+                {
+                    Console.WriteLine("no active button at " + strArg);
+                }
+                break;
+            case "key":
+                if (!Enum.TryParse(strArg, out KeyCode key))
+                {
+                    throw new FormatException();
+                }
+                Host.PressKey(key);
+                break;
+            case "focus":
+                Host.SendAll("OnApplicationFocus", bool.Parse(strArg));
+                break;
+            case "show":
+                foreach (string strPath in strArg == "" ? new[] { "Canvas", "GameScene" } : new[] { strArg })
+                {
+                    Transform t = Scene.Find(strPath);
+                    if (t == null)
+                    {
+                        Console.WriteLine("nothing at " + strPath);
+                    }
+                    else
+                    {
+                        Show(t, 0, !strPath.StartsWith("Canvas"));
+                    }
+                }
+                break;
+            case "":
+                break;
+            default:
+                Console.WriteLine("unknown command " + strCommand);
+                break;
         }
     }
 
