@@ -124,7 +124,8 @@ public class BattleTests : GameTest
         int nTaps = PlayToEnd();
         Assert.InRange(nTaps, 3, 20);
         Assert.True(Scene.Find(SETTLE + "/Title1").gameObject.activeSelf);
-        Host.Run(1);
+        Host.Run(5);
+        Assert.Equal("0/" + Prewar.tBossData.nHP, TextAt(BATTLE + "/HPB_Text"));
         OneItemData[] vReward = Scene.Find(SETTLE + "/List").GetComponentsInChildren<OneItem>().Select(o => o.GetOneItemData()).ToArray();
         Assert.Equal(4, vReward.Length);
         Assert.Equal(nGold + vReward.Where(r => r.nMainType == 1).Sum(r => r.nCount), M.m_tUesrData.nGold);

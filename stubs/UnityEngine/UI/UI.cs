@@ -46,7 +46,15 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public float fillAmount = 1;
+        private float m_fFillAmount = 1;
+
+        // Unity keeps the fill within 0 to 1.
+        public float fillAmount
+        {
+            get { return m_fFillAmount; }
+            set { m_fFillAmount = System.Math.Clamp(value, 0f, 1f); }
+        }
+
         public Material material = new Material();
     }
 
