@@ -68,7 +68,7 @@ public class ConfigManage
     }
 
     /// <summary>
-    /// 有uid时取存档英雄，找不到或id为0时返回空英雄
+    /// 有uid时取存档英雄（给了等级则取该等级），找不到或id为0时返回空英雄
     /// </summary>
     public HeroData GetHeroData(int nId, int nLv, int nClass, int nUid = 0)
     {
@@ -82,7 +82,7 @@ public class ConfigManage
                 return new HeroData();
             }
             nId = tSave.nId;
-            nLv = tSave.nLv;
+            nLv = nLv > 0 ? nLv : tSave.nLv;
             nClass = tSave.nClass;
             fRan1 = tSave.fRan1;
             fRan2 = tSave.fRan2;

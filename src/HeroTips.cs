@@ -49,7 +49,7 @@ public class HeroTips : MonoBehaviour {
 
         // Looks up config stats at level+1 so each row shows the current value next to the next
         // one.
-        HeroData tHeroData = HippieManager.Instance.m_pConfigManage.GetHeroData(m_tOneItemData.tHeroData.nId, m_tOneItemData.tHeroData.nLv + 1, m_tOneItemData.tHeroData.nClass);
+        HeroData tHeroData = HippieManager.Instance.m_pConfigManage.GetHeroData(m_tOneItemData.tHeroData.nId, m_tOneItemData.tHeroData.nLv + 1, m_tOneItemData.tHeroData.nClass, m_tOneItemData.tHeroData.nUid);
 
         SetSXValue(m_pHA.Find("LV"), "等级", m_tOneItemData.tHeroData.nLv, tHeroData.nLv);
         SetSXValue(m_pHA.Find("HP"), "血量", m_tOneItemData.tHeroData.nHP, tHeroData.nHP);

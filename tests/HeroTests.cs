@@ -59,11 +59,16 @@ public class HeroTests : GameTest
         HeroData t = Config.GetHeroData(0, 0, 0, 1);
         Assert.Equal("炎剑士", TextAt(TIPS + "/Name"));
         Assert.Equal(("1", "2"), (TextAt(TIPS + "/HA/LV/Cur"), TextAt(TIPS + "/HA/LV/Next")));
-        Assert.Equal((t.nHP.ToString(), Config.GetHeroData(1, 2, 1).nHP.ToString()), (TextAt(TIPS + "/HA/HP/Cur"), TextAt(TIPS + "/HA/HP/Next")));
-        Assert.Equal(t.nAttack.ToString(), TextAt(TIPS + "/HA/Attack/Cur"));
+        Assert.Equal((t.nHP.ToString(), t.nAttack.ToString()), (TextAt(TIPS + "/HA/HP/Cur"), TextAt(TIPS + "/HA/Attack/Cur")));
         string strDes = TextAt(TIPS + "/Des");
         Assert.Contains("克<color=green>风</color>惧<color=red>潮</color>", strDes);
         Assert.Contains("触发(10/15/25)%概率造成双倍伤害", strDes);
+
+        // The next level's stats keep the hero's own factors: they are what a level-up gives.
+        (string, string) vNext = (TextAt(TIPS + "/HA/HP/Next"), TextAt(TIPS + "/HA/Attack/Next"));
+        M.m_SaveData.AddMaterialCount(1, 10);
+        Click(TIPS + "/OnSJ");
+        Assert.Equal(vNext, (TextAt(TIPS + "/HA/HP/Cur"), TextAt(TIPS + "/HA/Attack/Cur")));
     }
 
     [Fact]
