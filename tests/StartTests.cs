@@ -23,6 +23,7 @@ public class StartTests : GameTest
 
         ZCItem[] vRows = Scene.Find(MAIN + "/MiniUI").GetComponentsInChildren<ZCItem>();
         Assert.Equal(new[] { 2, 1 }, vRows.Select(r => r.m_nId));
+        Assert.Equal(new[] { "无视岩属性伤害", "受到的灵属性伤害有30%概率无视" }, vRows.Select(r => r.m_pDes.text));
         Assert.False(vRows[0].m_pBtn.gameObject.activeSelf);
         Assert.True(vRows[0].m_pTips.gameObject.activeSelf);
         Assert.True(vRows[1].m_pBtn.gameObject.activeSelf);
