@@ -106,6 +106,11 @@ public class AdvancedHeroList : MonoBehaviour
 
     public void OnTouchItem(GameObject pObj,OneItemData tData)
     {
+        // A hero already selected is not added twice, so two picks are always two heroes.
+        if (m_vTouchOneItem.Contains(pObj.transform))
+        {
+            return;
+        }
         //在上次的基础上增加一个被选中的对象
         m_vTouchOneItem.Add(pObj.transform);
 

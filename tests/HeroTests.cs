@@ -141,6 +141,8 @@ public class HeroTests : GameTest
         Host.Run(0.2f);
         const string ADV = "Canvas/UI/AdvancedHeroList(Clone)";
         Assert.Equal(2, Scene.Find(ADV + "/Scroll/List").GetComponentsInChildren<OneItem>().Length);
+        // A hero tapped twice is still one hero.
+        Click(ADV + "/Scroll/List/[0]/OnTouch");
         Click(ADV + "/Scroll/List/[0]/OnTouch");
         Click(ADV + "/OnAdvanced");
         Assert.Equal("需要选择两个英雄！", LastNews);
