@@ -231,9 +231,8 @@ public class Hero : MonoBehaviour
             HippieManager.Instance.AddNews(strHc + tHealData3.strDes);
         }
 
-        // This uses the defender's own element against the attacker's, so 1 means the defender
-        // counters the attacker and takes more damage.
-        int nKZState = GetKZState(tEnemyData.nAttribute);
+        // Judged from the attacker's side: 1 means the attacker counters this unit and deals more.
+        int nKZState = enemyHero.GetKZState(tHeroData.nAttribute);
         string strHW = "";
         //我的阵营
         if(m_bEnemy){
@@ -386,7 +385,7 @@ public class Hero : MonoBehaviour
     }
     //根据属性克制排序
     //火->风->土->水->火
-    int GetKZState(int nEnemyAttribute){
+    public int GetKZState(int nEnemyAttribute){
         //0普通
         //1克制 提升30%攻击
         //2反克制 降低30%伤害

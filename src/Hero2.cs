@@ -118,7 +118,8 @@ public class Hero2 : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if(HippieManager.Instance.m_bShowOffLine){
+        // A dead unit keeps its death state until it is destroyed.
+        if(HippieManager.Instance.m_bShowOffLine || m_bDead){
             return;
         }
         //播放动作中..不做干扰
@@ -259,7 +260,8 @@ public class Hero2 : MonoBehaviour
             HippieManager.Instance.AddNews(strHc + tHealData3.strDes);
         }
 
-        int nKZState = GetKZState(tEnemyData.nAttribute);
+        // Judged from the attacker's side: 1 means the attacker counters this unit and deals more.
+        int nKZState = enemyHero.GetKZState(tHeroData.nAttribute);
         string strHW = "";
         //我的阵营
         if(m_bEnemy){
