@@ -132,12 +132,10 @@ public class BattleUI : MonoBehaviour
             }
 
             EffectData tData2 = HippieManager.Instance.m_pConfigManage.GetHaloValue(11,false);
-            // Effect 11 is a chance to avoid the hit entirely. It returns before any tip or HP
-            // change, so nothing is shown for this dodge.
+            // Effect 11 is a chance to avoid the hit entirely; the zero hit below shows the dodge.
             if(tData2.fValue > 0 && Random.Range(0,100) <= tData2.fValue)
             {                
                 nAttack = 0;
-                return;
             }                        
         }
 

@@ -60,6 +60,8 @@ public class Congratulations : MonoBehaviour
             OneItem.GetComponent<OneItem>().SetTouchBC(OnTouchItem);
             OneItem.GetComponent<OneItem>().SetShowHalon();            
         });
+        // Closing the pop-up kills the items still to come.
+        sequence.SetLink(gameObject);
     }
 
 

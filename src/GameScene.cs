@@ -20,6 +20,10 @@ public class GameScene : MonoBehaviour
         ObjectEventDispatcher.dispatcher.addEventListener("Battle_AttackEnd", OnBattleAttackEnd);
         HippieManager.Instance.m_pSoundManager.PlayBGM("Sound/Platform Action LOOP");
     }
+    void OnDestroy()
+    {
+        ObjectEventDispatcher.dispatcher.removeEventListener("Battle_AttackEnd", OnBattleAttackEnd);
+    }
     /// <summary>
     /// Call this before OnBattle. It rebuilds m_tPrewarData, and AddBattleEnemy reads tBossData
     /// from it.

@@ -94,6 +94,8 @@ public class Settlement : MonoBehaviour
 			pJump.GetComponent<OneItem>().SetTouchBC(OnTouchItem);
 			pJump.GetComponent<OneItem>().SetShowHalon();
 		});
+		// Closing the pop-up kills the tiles still to come.
+		TScale.SetLink(gameObject);
 	}
 
 	public void OnTouchItem(GameObject pObj, OneItemData tData)

@@ -30,9 +30,8 @@ public class Sound : MonoBehaviour
         m_pSoundPlay.loop = bLoop;
         if (!bLoop)
         {
-            // A non-looping sound destroys itself after 5 s whatever the clip length, so longer
-            // clips are cut off.
-            Destroy(gameObject, 5.0f);
+            // A non-looping sound destroys itself once its clip has played (after 5 s with no clip).
+            Destroy(gameObject, p ? p.length : 5.0f);
 
         }
     }

@@ -121,8 +121,8 @@ public class SoundManager
             }
             else
             {
-                // SetMusic(true) sets volume 1.0, while PlayBGM starts it at 0.5.
-                m_pBGM.GetComponent<Sound>().SetVolume(1.0f);
+                // Back to the volume PlayBGM starts it at.
+                m_pBGM.GetComponent<Sound>().SetVolume(0.5f);
             }
         }
     }

@@ -51,7 +51,7 @@ public class ZCItem : MonoBehaviour
         m_pDes.text = tCSVHaloData.strDes;
 
         // Only the row whose id equals the player's level is marked new. At level 1 its button
-        // image also pulses without end, 2.6 seconds per cycle.
+        // image also pulses, 2.6 seconds per cycle, until the row is destroyed.
         if (m_nId == HippieManager.Instance.m_tUesrData.nLv)
         {
             m_pNew.gameObject.SetActive(true);
@@ -64,6 +64,7 @@ public class ZCItem : MonoBehaviour
                 seq.Append(m_pBtn.Find("Image").DOScale(1.5f,1.3f));
                 seq.Append(m_pBtn.Find("Image").DOScale(1f,1.3f));
                 seq.SetLoops(-1);
+                seq.SetLink(gameObject);
             }
         }
         else if (m_nId == HippieManager.Instance.m_tUesrData.nLv + 1)

@@ -1,6 +1,6 @@
 // Stand-in for the DOTween tween engine (DG.Tweening): tweens on transforms, texts and images,
 // and sequences of tweens, intervals and callbacks, advanced by the engine's frames. Callbacks run
-// in order; a tween whose target was destroyed stops quietly.
+// in order; a tween whose target or linked object was destroyed stops quietly.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +16,7 @@ namespace DG.Tweening
         internal TweenCallback m_pOnComplete;
         internal bool m_bKilled;
         internal bool m_bNested;
+        internal GameObject m_pLink;
 
         protected Tween()
         {
@@ -180,7 +181,9 @@ namespace DG.Tweening
                 float fLeft = -1;
                 try
                 {
-                    fLeft = t.Advance(fDelta);
+                    // A tween linked to a destroyed object is killed before it runs on.
+                    t.m_bKilled |= !ReferenceEquals(t.m_pLink, null) && t.m_pLink == null;
+                    fLeft = t.m_bKilled ? -1 : t.Advance(fDelta);
                     if (fLeft >= 0 && !t.m_bKilled)
                     {
                         s_vTweens.Remove(t);
@@ -205,6 +208,12 @@ namespace DG.Tweening
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             t.m_pOnComplete = action;
+            return t;
+        }
+
+        public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween
+        {
+            t.m_pLink = gameObject;
             return t;
         }
     }
