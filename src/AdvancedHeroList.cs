@@ -27,9 +27,9 @@ public class AdvancedHeroList : MonoBehaviour
     private bool IsCurUID(int nUid)
     {
         bool bIs = false;
-        for (int i = 0; i < HippieManager.Instance.m_tUesrData.vCurHeroID.Count; i++)
+        for (int i = 0; i < HippieManager.Instance.m_tUserData.vCurHeroID.Count; i++)
         {
-            if (HippieManager.Instance.m_tUesrData.vCurHeroID[i] == nUid) {
+            if (HippieManager.Instance.m_tUserData.vCurHeroID[i] == nUid) {
                 bIs = true;
                 break;
             }
@@ -41,13 +41,13 @@ public class AdvancedHeroList : MonoBehaviour
     {
         ClearAllChild(m_pList.transform);
         //使用sort进行排序
-        HippieManager.Instance.m_tUesrData.vHeroData.Sort(delegate (SaveHeroData x, SaveHeroData y) {
+        HippieManager.Instance.m_tUserData.vHeroData.Sort(delegate (SaveHeroData x, SaveHeroData y) {
             return x.nId.CompareTo(y.nId);
         });
 
-        for (int i = 0; i < HippieManager.Instance.m_tUesrData.vHeroData.Count; i++)
+        for (int i = 0; i < HippieManager.Instance.m_tUserData.vHeroData.Count; i++)
         {
-            SaveHeroData tSaveHeroData = HippieManager.Instance.m_tUesrData.vHeroData[i];
+            SaveHeroData tSaveHeroData = HippieManager.Instance.m_tUserData.vHeroData[i];
             // Candidates exclude the target itself, heroes with a different id or class, and
             // heroes in a team slot.
             if (m_tOneItemData.tHeroData.nUid != tSaveHeroData.nUid &&
@@ -155,26 +155,26 @@ public class AdvancedHeroList : MonoBehaviour
         for (int i = 0; i < m_vTouchOneItem.Count; i++)
         {
             int nSelectUid = m_vTouchOneItem[i].GetComponent<OneItem>().GetOneItemData().tHeroData.nUid;
-            for (int j = 0; j < HippieManager.Instance.m_tUesrData.vHeroData.Count; j++)
+            for (int j = 0; j < HippieManager.Instance.m_tUserData.vHeroData.Count; j++)
             {
-                if (HippieManager.Instance.m_tUesrData.vHeroData[j].nUid == nSelectUid)
+                if (HippieManager.Instance.m_tUserData.vHeroData[j].nUid == nSelectUid)
                 {
-                    HippieManager.Instance.m_tUesrData.vHeroData.RemoveAt(j);
+                    HippieManager.Instance.m_tUserData.vHeroData.RemoveAt(j);
                     break;
                 }
             }
         }
 
-        for (int i = 0; i < HippieManager.Instance.m_tUesrData.vHeroData.Count; i++)
+        for (int i = 0; i < HippieManager.Instance.m_tUserData.vHeroData.Count; i++)
         {
-            if (HippieManager.Instance.m_tUesrData.vHeroData[i].nUid == m_tOneItemData.tHeroData.nUid)
+            if (HippieManager.Instance.m_tUserData.vHeroData[i].nUid == m_tOneItemData.tHeroData.nUid)
             {
-                SaveHeroData tHeroData = HippieManager.Instance.m_tUesrData.vHeroData[i];
+                SaveHeroData tHeroData = HippieManager.Instance.m_tUserData.vHeroData[i];
                 tHeroData.nClass++;
 
                 // Writing the value back keeps the change whether SaveHeroData is a struct or a
                 // class.
-                HippieManager.Instance.m_tUesrData.vHeroData[i] = tHeroData;
+                HippieManager.Instance.m_tUserData.vHeroData[i] = tHeroData;
 
                 // Saves first, then tells the hero UI to refresh, then closes the window.
                 HippieManager.Instance.m_SaveData.SaveJson();

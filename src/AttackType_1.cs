@@ -89,8 +89,8 @@ public class AttackType_1 : MonoBehaviour
         Transform pEnemy = GetEnemy();
         if (pEnemy)
         {
-            m_pHero.m_vTagerList = new List<Transform>();
-            m_pHero.m_vTagerList.Add(pEnemy);
+            m_pHero.m_vTargetList = new List<Transform>();
+            m_pHero.m_vTargetList.Add(pEnemy);
             // The hero stops one unit in front of the target, on the left for player heroes and on
             // the right for enemy heroes, so the two sprites do not overlap.
             Vector3 vPos = pEnemy.position + new Vector3(-1.0f,0.0f,0.0f);
@@ -98,7 +98,7 @@ public class AttackType_1 : MonoBehaviour
             {
                 vPos = pEnemy.position + new Vector3(1.0f, 0.0f, 0.0f);
             }
-            m_pHero.m_bMoveTager = true;
+            m_pHero.m_bMoveTarget = true;
             // State 1 is the move state. Update ignores it, so the tween has sole control of the
             // position until OnComplete sets state 2.
             m_pHero.SetActionState(1);
@@ -106,7 +106,7 @@ public class AttackType_1 : MonoBehaviour
             transform.DOMove(vPos,0.5f).
                 OnComplete(() =>
                 {
-                    m_pHero.m_bMoveTager = false;
+                    m_pHero.m_bMoveTarget = false;
                     m_pHero.SetActionState(2);
                 });
         }
@@ -127,7 +127,7 @@ public class AttackType_1 : MonoBehaviour
         {
             if (info.IsName(ACTION_STATE.A1.ToString()) || info.IsName(ACTION_STATE.S1.ToString()))
             {
-                m_pHero.m_bMoveTager = true;
+                m_pHero.m_bMoveTarget = true;
                 m_pHero.SetActionState(1);
                 m_pHero.SetLOR(false);
                 // The return uses local position, because m_vQDpos is stored relative to the
@@ -135,7 +135,7 @@ public class AttackType_1 : MonoBehaviour
                 transform.DOLocalMove(m_pHero.m_vQDpos,0.5f).
                     OnComplete(() =>
                 {
-                    m_pHero.m_bMoveTager = false;
+                    m_pHero.m_bMoveTarget = false;
                     m_pHero.SetLOR(true);
                     m_pHero.SetActionState(0);
                     // The end-of-turn event fires only after the hero is back, so the next

@@ -29,7 +29,7 @@ public class AttackType_2 : MonoBehaviour
     /// </summary>
     private void GetEnemy()
     {
-        m_pHero.m_vTagerList = new List<Transform>();
+        m_pHero.m_vTargetList = new List<Transform>();
         //找到下阵前两名
         int nCount = m_pHero.GetCurOrder();
        
@@ -52,10 +52,10 @@ public class AttackType_2 : MonoBehaviour
                     continue;
                 }
                 int nC = pObj.GetComponent<Hero>().GetCurOrder();
-                m_pHero.m_vTagerList.Add(pObj);
+                m_pHero.m_vTargetList.Add(pObj);
                 // Stops after two targets. With fewer living opponents, the list just holds
                 // however many were found.
-                if (m_pHero.m_vTagerList.Count >= 2)
+                if (m_pHero.m_vTargetList.Count >= 2)
                 {
                     return;
                 }
@@ -71,7 +71,7 @@ public class AttackType_2 : MonoBehaviour
         GetEnemy();
         // An empty list means every opponent is dead, so the turn ends at once without an
         // animation.
-        if (m_pHero.m_vTagerList.Count > 0)
+        if (m_pHero.m_vTargetList.Count > 0)
         {
             m_pHero.SetActionState(2);
         }

@@ -171,7 +171,7 @@ public class BattleUI : MonoBehaviour
         List<int> vID = HippieManager.Instance.m_pConfigManage.m_vHeroID;
         int nID = vID[Random.Range(0,vID.Count)];
 
-        int nLv = HippieManager.Instance.m_tUesrData.nLv;
+        int nLv = HippieManager.Instance.m_tUserData.nLv;
 
         int nStar = 1;
 
@@ -191,7 +191,7 @@ public class BattleUI : MonoBehaviour
             else if(UnityEngine.Random.Range(1,100) < 60)
             {
                 int nGC = (int)(nPGoldc * UnityEngine.Random.Range(0.04f,0.1f));
-                HippieManager.Instance.m_tUesrData.nGold += nGC;
+                HippieManager.Instance.m_tUserData.nGold += nGC;
 
                 OneItemData tData = HippieManager.Instance.m_pConfigManage.GetOneItemData(1,1,1,1,0);
                 tData.nCount = nGC;
@@ -202,7 +202,7 @@ public class BattleUI : MonoBehaviour
                 // Material ids range from 1 to 5, and the count ranges from 1 to the player's
                 // level.
                 int nIDDJ = UnityEngine.Random.Range(1,6);                
-                int nCount = UnityEngine.Random.Range(1,HippieManager.Instance.m_tUesrData.nLv + 1);
+                int nCount = UnityEngine.Random.Range(1,HippieManager.Instance.m_tUserData.nLv + 1);
                 HippieManager.Instance.m_SaveData.AddMaterialCount(nIDDJ,nCount);
             
                 OneItemData tData = HippieManager.Instance.m_pConfigManage.GetOneItemData(2,nIDDJ,1,1,0);
@@ -260,7 +260,7 @@ public class BattleUI : MonoBehaviour
         PrewarData tData = HippieManager.Instance.m_tPrewarData;
         for (int i = 0; i < tData.vHeroData.Count; i++)
         {                        
-            OneItemData tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(HippieManager.Instance.GetSaveHeroData(HippieManager.Instance.m_tUesrData.vCurHeroID[i]));
+            OneItemData tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(HippieManager.Instance.GetSaveHeroData(HippieManager.Instance.m_tUserData.vCurHeroID[i]));
             tOneItemData.nIndex = (i+1);
             GameObject mOneItem = Instantiate(Resources.Load("Prefabs/UI/OneItem") as GameObject);
             mOneItem.transform.SetParent(m_pList, false);

@@ -14,17 +14,17 @@ public class Boss : MonoBehaviour
     private float m_fAttackCD;
     public int m_nHeroID;
     public Animator m_pAnimator;
-    public bool m_bMoveTager = false;
+    public bool m_bMoveTarget = false;
     int m_fMaxW = 3;
     float m_fSpeed = 0.5f;
     private int m_nCurOrder;
-    public List<Transform> m_vTagerList;
-    private bool m_bTager = false;
+    public List<Transform> m_vTargetList;
+    private bool m_bTarget = false;
     private float m_fAITime;
     private int m_nAIState;
     void Start()
     {
-        m_vTagerList = new List<Transform>();
+        m_vTargetList = new List<Transform>();
         // The GameObject name must be an integer, or int.Parse throws here.
         m_nCurOrder = int.Parse(transform.name);
         m_pAnimator = GetComponent<Animator>();
@@ -100,9 +100,9 @@ public class Boss : MonoBehaviour
         int nA = 0;
         // Each queued OnAttack call gives one attack state. Several calls in one turn lead to
         // repeated attacks on later frames.
-        if (m_nAttackCout > 0)
+        if (m_nAttackCount > 0)
         {
-            m_nAttackCout--;
+            m_nAttackCount--;
             nA = 2;
         }
         SetActionState(nA);
@@ -342,10 +342,10 @@ public class Boss : MonoBehaviour
         return m_pAnimator.GetInteger("ActionState");
     }
 
-    private int m_nAttackCout = 0;
+    private int m_nAttackCount = 0;
     public void OnAttack()
     {
-        m_nAttackCout++;
+        m_nAttackCount++;
     }
 
     /// <summary>
@@ -450,12 +450,12 @@ public class Boss : MonoBehaviour
             });
         });
     }
-    public void SetTager(bool bTager)
+    public void SetTarget(bool bTarget)
     {
-        m_bTager = bTager;
+        m_bTarget = bTarget;
     }
-    public bool GetTager()
+    public bool GetTarget()
     {
-        return m_bTager;
+        return m_bTarget;
     }
 }

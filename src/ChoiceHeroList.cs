@@ -27,9 +27,9 @@ public class ChoiceHeroList : MonoBehaviour
     private bool IsCurHero(int nID, int nUid)
     {
         bool bHead = false;
-        for (int i = 0; i < HippieManager.Instance.m_tUesrData.vCurHeroID.Count; i++)
+        for (int i = 0; i < HippieManager.Instance.m_tUserData.vCurHeroID.Count; i++)
         {
-            int nCUID = HippieManager.Instance.m_tUesrData.vCurHeroID[i];
+            int nCUID = HippieManager.Instance.m_tUserData.vCurHeroID[i];
             if(nCUID == nUid)
             {
                 bHead = true;
@@ -54,13 +54,13 @@ public class ChoiceHeroList : MonoBehaviour
         ClearAllChild(m_pList.transform);
 
         //排序
-        HippieManager.Instance.m_tUesrData.vHeroData.Sort(delegate(SaveHeroData x, SaveHeroData y){
+        HippieManager.Instance.m_tUserData.vHeroData.Sort(delegate(SaveHeroData x, SaveHeroData y){
             return  x.nId.CompareTo(y.nId);
         });
 
-        for (int i = 0; i < HippieManager.Instance.m_tUesrData.vHeroData.Count; i++)
+        for (int i = 0; i < HippieManager.Instance.m_tUserData.vHeroData.Count; i++)
         {
-            SaveHeroData tData = HippieManager.Instance.m_tUesrData.vHeroData[i];
+            SaveHeroData tData = HippieManager.Instance.m_tUserData.vHeroData[i];
             if(!IsCurHero(tData.nId,tData.nUid))
             {
                 GameObject OneItem = Instantiate(Resources.Load("Prefabs/UI/OneItem") as GameObject);

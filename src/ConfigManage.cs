@@ -146,7 +146,7 @@ public class ConfigManage
             tData.tHeroData = GetHeroData(nId, nLv, nClass, nUid);
             tData.strName = tData.tHeroData.strName;
             tData.strIcon = string.Format("Icon/Hero_{0}", tData.tHeroData.nId);
-            tData.nSunType = tData.tHeroData.nId > 0 ? 1 : 0;
+            tData.nSubType = tData.tHeroData.nId > 0 ? 1 : 0;
         }
         return tData;
     }

@@ -40,7 +40,7 @@ public class FormationUI : MonoBehaviour
         // id 0 still gets a card but counts toward no halo.
         for(int i = 0; i < 6; i++)
         {
-            SaveHeroData tSaveHeroData = HippieManager.Instance.GetSaveHeroData(HippieManager.Instance.m_tUesrData.vCurHeroID[i]);
+            SaveHeroData tSaveHeroData = HippieManager.Instance.GetSaveHeroData(HippieManager.Instance.m_tUserData.vCurHeroID[i]);
             OneItemData tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(tSaveHeroData);
             // nIndex is 1-based so that OnTouchItem2 can subtract 1 to get back to the slot.
             tOneItemData.nIndex = i + 1;
@@ -138,7 +138,7 @@ public class FormationUI : MonoBehaviour
     public void OnTouchItem2(GameObject pObj, OneItemData tData)
     {
         // Puts the picked hero's uid into the remembered slot, saves, and redraws.
-        HippieManager.Instance.m_tUesrData.vCurHeroID[m_nIndex - 1] = tData.tHeroData.nUid;
+        HippieManager.Instance.m_tUserData.vCurHeroID[m_nIndex - 1] = tData.tHeroData.nUid;
         HippieManager.Instance.m_SaveData.SaveJson();
         UpdateList(null);
     }

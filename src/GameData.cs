@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 //存档数据
 [Serializable]
-public class UesrData
+public class UserData
 {
     public string strUId;
     public bool bNew;
@@ -67,7 +67,7 @@ public struct EffectData
 public struct OneItemData
 {
     public int nMainType;               //1金币 2素材 3英雄
-    public int nSunType;
+    public int nSubType;
     public int nCount;
     public int nIndex;
     public string strName;

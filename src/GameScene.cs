@@ -396,7 +396,7 @@ public class GameScene : MonoBehaviour
         for (int i = 0; i < 6; i++)
         {
             // Empty slots are still added to vHeroData, so the list index matches the slot number.
-            HeroData tH = HippieManager.Instance.m_pConfigManage.GetHeroData(0, 0, 0, HippieManager.Instance.m_tUesrData.vCurHeroID[i]);
+            HeroData tH = HippieManager.Instance.m_pConfigManage.GetHeroData(0, 0, 0, HippieManager.Instance.m_tUserData.vCurHeroID[i]);
             if (tH.nId > 0)
             {
                 tH.nCurHP = tH.nHP;
@@ -439,7 +439,7 @@ public class GameScene : MonoBehaviour
         // start a new trait.
         for (int i = 6; i < 8; i++)
         {
-            HeroData tH = HippieManager.Instance.m_pConfigManage.GetHeroData(0, 0, 0, HippieManager.Instance.m_tUesrData.vCurHeroID[i]);
+            HeroData tH = HippieManager.Instance.m_pConfigManage.GetHeroData(0, 0, 0, HippieManager.Instance.m_tUserData.vCurHeroID[i]);
             if (tH.nId > 0)
             {
                 if (vE.ContainsKey(tH.nHalon1))
@@ -489,15 +489,15 @@ public class GameScene : MonoBehaviour
         // The enemy count is 4, or the user level when that level is 1 to 3. For example, level 2
         // gives 2 enemies.
         int nLen = 4;
-        if (HippieManager.Instance.m_tUesrData.nLv > 0 && HippieManager.Instance.m_tUesrData.nLv < 4)
+        if (HippieManager.Instance.m_tUserData.nLv > 0 && HippieManager.Instance.m_tUserData.nLv < 4)
         {
-            nLen = HippieManager.Instance.m_tUesrData.nLv;
+            nLen = HippieManager.Instance.m_tUserData.nLv;
         }
         for (int i = 0; i < nLen; i++)
         {
             // Random.Range with int arguments excludes the maximum, so this draws from 1 to 65.
             int nLv = Random.Range(1, 66);
-            int nAllLv = HippieManager.Instance.m_tUesrData.nLv;
+            int nAllLv = HippieManager.Instance.m_tUserData.nLv;
             // Star level rises by one every ten user levels. For example, level 25 gives star
             // level 3.
             int nStarLv = nAllLv / 10 + 1;

@@ -13,12 +13,12 @@ public class Hero : MonoBehaviour
     private int m_nCurOrder;
     public Animator m_pAnimator = null;
     public Vector2 m_vQDpos;
-    public bool m_bMoveTager = false;
-    public List<Transform> m_vTagerList;
+    public bool m_bMoveTarget = false;
+    public List<Transform> m_vTargetList;
     // Start is called before the first frame update
     void Start()
     {
-        m_vTagerList = new List<Transform>();
+        m_vTargetList = new List<Transform>();
         // The object's name must be a positive integer; it is the 1-based slot into the side's
         // data list, so "3" reads entry index 2.
         m_nCurOrder = int.Parse(this.transform.name);
@@ -54,9 +54,9 @@ public class Hero : MonoBehaviour
     /// With true the unit faces its own forward way (right for the player, left for enemies); with
     /// false it faces the other way.
     /// </summary>
-    public void SetLOR(bool bTure)
+    public void SetLOR(bool bTrue)
     {
-        if(bTure){
+        if(bTrue){
             if(m_bEnemy){
                 m_bLOR = false;
             }else{
@@ -76,10 +76,10 @@ public class Hero : MonoBehaviour
     /// <param name="strName"></param>
     public void OnCasting(string strName){
         if(strName == "A1"){
-            for(int i = 0; i < m_vTagerList.Count; i++){
+            for(int i = 0; i < m_vTargetList.Count; i++){
                 // Each target reads this hero's attack at the time of the cast, so a death aura
                 // that raised attack during the loop applies to later targets in the same cast.
-                m_vTagerList[i].GetComponent<Hero>().OnTakeDamage(this.transform, GetHeroData().nAttack);
+                m_vTargetList[i].GetComponent<Hero>().OnTakeDamage(this.transform, GetHeroData().nAttack);
             }
         }
     }
@@ -102,21 +102,21 @@ public class Hero : MonoBehaviour
 			this.transform.localScale = tempScale;
 		}
 
-        if(m_bMoveTager){
+        if(m_bMoveTarget){
             return;
         }
-        int nAcitonState = GetActionState();
+        int nActionState = GetActionState();
         // States 2 and 3 are left to finish their animation; overwriting them here would cut an
         // attack short.
-        if(nAcitonState == 2 || nAcitonState == 3 ){
+        if(nActionState == 2 || nActionState == 3 ){
             return;
         }
-        int nTager = 0;
+        int nTarget = 0;
         // Before the game starts, player units play state 1 while enemies stay in state 0.
         if(!m_bEnemy && !HippieManager.Instance.m_bStartGame){
-            nTager = 1;
+            nTarget = 1;
         }
-        SetActionState(nTager);
+        SetActionState(nTarget);
     }
     Transform GetEnemy(){
         Transform pEnemy = null;
@@ -129,9 +129,9 @@ public class Hero : MonoBehaviour
         Transform pGame = GameObject.Find("GameScene").transform;
         if(m_bEnemy){
             //敌人寻找自己
-            Transform pEnemme = pGame.Find("Player");
-            for(int i = 0; i < pEnemme.childCount; i++){
-                Transform heroTrans = pEnemme.GetChild(i);
+            Transform pEnemies = pGame.Find("Player");
+            for(int i = 0; i < pEnemies.childCount; i++){
+                Transform heroTrans = pEnemies.GetChild(i);
                 if(!heroTrans){
                     continue;
                 }
@@ -146,9 +146,9 @@ public class Hero : MonoBehaviour
             }
         }else{
             //自己寻找敌人
-            Transform pEnemme = pGame.Find("Enemy");
-            for(int i = 0; i < pEnemme.childCount; i++){
-                Transform heroTrans = pEnemme.GetChild(i);
+            Transform pEnemies = pGame.Find("Enemy");
+            for(int i = 0; i < pEnemies.childCount; i++){
+                Transform heroTrans = pEnemies.GetChild(i);
                 if(!heroTrans){
                     continue;
                 }
@@ -283,7 +283,7 @@ public class Hero : MonoBehaviour
                 nGold /= 2;
                 strNews += string.Format("<color=green>{0}</color>死亡获得勇者保险赔偿<color=yellow>{1}</color>金币", tHeroData.strName, nGold);
             }
-            HippieManager.Instance.m_tUesrData.nGold += nGold;
+            HippieManager.Instance.m_tUserData.nGold += nGold;
             UEvent mUEvent = new UEvent(EVENT_KEY.UI_UpdateGold.ToString());
             ObjectEventDispatcher.dispatcher.dispatchEvent(mUEvent, this);
             HippieManager.Instance.AddNews(strNews);

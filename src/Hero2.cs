@@ -17,18 +17,18 @@ public class Hero2 : MonoBehaviour
     private int m_nCurOrder;
     public Animator m_pAnimator = null;
     public Vector2 m_vQDpos;
-    public bool m_bMoveTager = false;
-    public List<Transform> m_vTagerList;
+    public bool m_bMoveTarget = false;
+    public List<Transform> m_vTargetList;
 
     private float m_fAITime;
     private int m_nAIState;
     private Vector2 m_vAIpos;
-    private Transform m_pTager;
+    private Transform m_pTarget;
      private float m_fSpeed = 0.6f;
     // Start is called before the first frame update
     void Start()
     {
-        m_vTagerList = new List<Transform>();
+        m_vTargetList = new List<Transform>();
         // The object's name must be a positive integer; it selects the data slot and also the
         // same-named paired target.
         m_nCurOrder = int.Parse(this.transform.name);
@@ -64,10 +64,10 @@ public class Hero2 : MonoBehaviour
     /// <param name="strName"></param>
     public void OnCasting(string strName) {
         // The target is used once and then cleared, so one cast hits at most one target.
-        if(strName == "A1" && m_pTager){
+        if(strName == "A1" && m_pTarget){
             // MiniEnemy always takes a fixed 1 damage here, tagged with this unit's element.
-            m_pTager.GetComponent<MiniEnemy>().OnTakeDamage(this.transform, 1, GetHeroData().nAttribute);
-            m_pTager = null;
+            m_pTarget.GetComponent<MiniEnemy>().OnTakeDamage(this.transform, 1, GetHeroData().nAttribute);
+            m_pTarget = null;
         }
 
     }
@@ -99,20 +99,20 @@ public class Hero2 : MonoBehaviour
     Transform GetEnemy(){
         Transform mEnemy = null;
         //敌人寻找自己
-        Transform pEnemme = GameObject.Find("GameScene").transform.Find("UI").Find("Enemy");
-        mEnemy =  pEnemme.Find(this.transform.name);
+        Transform pEnemies = GameObject.Find("GameScene").transform.Find("UI").Find("Enemy");
+        mEnemy =  pEnemies.Find(this.transform.name);
         if(mEnemy){
             float fDis = Vector2.Distance(mEnemy.position, this.transform.position);
             // A target is claimed only if nobody has claimed it, it lies within 3 of x = 0, and it
             // is closer than 3 to this unit.
-            if(!mEnemy.GetComponent<MiniEnemy>().GetTager() && Mathf.Abs(mEnemy.position.x) <= 3 && fDis < 3 ){
-                m_pTager = mEnemy;
-                m_pTager.GetComponent<MiniEnemy>().SetTager(true);
+            if(!mEnemy.GetComponent<MiniEnemy>().GetTarget() && Mathf.Abs(mEnemy.position.x) <= 3 && fDis < 3 ){
+                m_pTarget = mEnemy;
+                m_pTarget.GetComponent<MiniEnemy>().SetTarget(true);
             }
         }
-        // Once claimed, m_pTager is returned even if the lookup now fails, until OnCasting clears
+        // Once claimed, m_pTarget is returned even if the lookup now fails, until OnCasting clears
         // it.
-        return  m_pTager;
+        return  m_pTarget;
     }
 
     // Update is called once per frame
@@ -123,10 +123,10 @@ public class Hero2 : MonoBehaviour
             return;
         }
         //播放动作中..不做干扰
-        int nAcitonState = GetActionState();
+        int nActionState = GetActionState();
         // While an attack or skill plays, the only work is waiting for it to end and going back to
         // idle.
-        if(nAcitonState == 2 || nAcitonState == 3 ){
+        if(nActionState == 2 || nActionState == 3 ){
             CheckActionComplete();
             return;
         }
@@ -307,7 +307,7 @@ public class Hero2 : MonoBehaviour
                 nGold /= 2;
                 strNews += string.Format("<color=green>{0}</color>死亡获得勇者保险赔偿<color=yellow>{1}</color>金币", tHeroData.strName, nGold);
             }
-            HippieManager.Instance.m_tUesrData.nGold += nGold;
+            HippieManager.Instance.m_tUserData.nGold += nGold;
             UEvent mUEvent = new UEvent(EVENT_KEY.UI_UpdateGold.ToString());
             ObjectEventDispatcher.dispatcher.dispatchEvent(mUEvent, this);
             HippieManager.Instance.AddNews(strNews);

@@ -42,19 +42,19 @@ public class HeroList : MonoBehaviour {
 
         // Sorts the saved hero list itself by config id. This reorders the save data, not just the
         // display.
-        HippieManager.Instance.m_tUesrData.vHeroData.Sort(delegate (SaveHeroData x, SaveHeroData y)
+        HippieManager.Instance.m_tUserData.vHeroData.Sort(delegate (SaveHeroData x, SaveHeroData y)
         {
             return x.nId.CompareTo(y.nId);
         });
 
         // The first pass adds heroes in the line-up, with the selection mark. The second pass adds
         // the rest. Together they put team members first.
-        for (int i = 0; i < HippieManager.Instance.m_tUesrData.vHeroData.Count; i++)
+        for (int i = 0; i < HippieManager.Instance.m_tUserData.vHeroData.Count; i++)
         {
             bool bIs = false;
-            for(int j = 0; j < HippieManager.Instance.m_tUesrData.vCurHeroID.Count; j++)
+            for(int j = 0; j < HippieManager.Instance.m_tUserData.vCurHeroID.Count; j++)
             {
-                if(HippieManager.Instance.m_tUesrData.vCurHeroID[j] == HippieManager.Instance.m_tUesrData.vHeroData[i].nUid)
+                if(HippieManager.Instance.m_tUserData.vCurHeroID[j] == HippieManager.Instance.m_tUserData.vHeroData[i].nUid)
                 {
                     bIs = true;
                 }
@@ -62,7 +62,7 @@ public class HeroList : MonoBehaviour {
 
             if (bIs)
             {
-                SaveHeroData tSaveHeroData = HippieManager.Instance.m_tUesrData.vHeroData[i];
+                SaveHeroData tSaveHeroData = HippieManager.Instance.m_tUserData.vHeroData[i];
                 GameObject obj = GameObject.Instantiate(Resources.Load("Prefabs/UI/OneItem") as GameObject);
                 obj.transform.SetParent(m_pList.transform, false);
                 OneItemData tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(tSaveHeroData);
@@ -73,12 +73,12 @@ public class HeroList : MonoBehaviour {
             }
         }
 
-        for (int i = 0; i < HippieManager.Instance.m_tUesrData.vHeroData.Count; i++)
+        for (int i = 0; i < HippieManager.Instance.m_tUserData.vHeroData.Count; i++)
         {
             bool bIs = false;
-            for (int j = 0; j < HippieManager.Instance.m_tUesrData.vCurHeroID.Count; j++)
+            for (int j = 0; j < HippieManager.Instance.m_tUserData.vCurHeroID.Count; j++)
             {
-                if (HippieManager.Instance.m_tUesrData.vCurHeroID[j] == HippieManager.Instance.m_tUesrData.vHeroData[i].nUid)
+                if (HippieManager.Instance.m_tUserData.vCurHeroID[j] == HippieManager.Instance.m_tUserData.vHeroData[i].nUid)
                 {
                     bIs = true;
                 }
@@ -86,7 +86,7 @@ public class HeroList : MonoBehaviour {
 
             if (!bIs)
             {
-                SaveHeroData tSaveHeroData = HippieManager.Instance.m_tUesrData.vHeroData[i];
+                SaveHeroData tSaveHeroData = HippieManager.Instance.m_tUserData.vHeroData[i];
                 GameObject obj = GameObject.Instantiate(Resources.Load("Prefabs/UI/OneItem") as GameObject);
                 obj.transform.SetParent(m_pList.transform, false);
                 OneItemData tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(tSaveHeroData);
@@ -97,9 +97,9 @@ public class HeroList : MonoBehaviour {
         }
 
         // Material index i maps to item id i+1. Only materials with a count above zero are shown.
-        for (int i = 0; i < HippieManager.Instance.m_tUesrData.vMaterialCount.Count; i++)
+        for (int i = 0; i < HippieManager.Instance.m_tUserData.vMaterialCount.Count; i++)
         {
-            int nCount = HippieManager.Instance.m_tUesrData.vMaterialCount[i];
+            int nCount = HippieManager.Instance.m_tUserData.vMaterialCount[i];
             if (nCount > 0)
             {
                 GameObject obj = GameObject.Instantiate(Resources.Load("Prefabs/UI/OneItem") as GameObject);

@@ -134,9 +134,9 @@ public class HeroTips : MonoBehaviour {
     /// </summary>
     public void OnFJ()
     {
-        for(int i = 0; i < HippieManager.Instance.m_tUesrData.vCurHeroID.Count; i++)
+        for(int i = 0; i < HippieManager.Instance.m_tUserData.vCurHeroID.Count; i++)
         {
-            if (m_tOneItemData.tHeroData.nUid == HippieManager.Instance.m_tUesrData.vCurHeroID[i])
+            if (m_tOneItemData.tHeroData.nUid == HippieManager.Instance.m_tUserData.vCurHeroID[i])
             {
                 HippieManager.Instance.ShowTextTips("不能分解出战英雄!");
                 return;
@@ -193,8 +193,8 @@ public class HeroTips : MonoBehaviour {
         int material = m_tOneItemData.tHeroData.nLv * 10;
         // The hero level cap is the player level rounded up to the next multiple of 10. For
         // example, player level 23 gives cap 30, and player level 20 also gives 30.
-        int nLv = (HippieManager.Instance.m_tUesrData.nLv / 10 + 1) * 10;
-        if (HippieManager.Instance.m_tUesrData.vMaterialCount[id - 1] < material)
+        int nLv = (HippieManager.Instance.m_tUserData.nLv / 10 + 1) * 10;
+        if (HippieManager.Instance.m_tUserData.vMaterialCount[id - 1] < material)
         {
             HippieManager.Instance.ShowTextTips("素材不够！");
             return;
@@ -206,15 +206,15 @@ public class HeroTips : MonoBehaviour {
             return;
         }
 
-        for (int i = 0; i < HippieManager.Instance.m_tUesrData.vHeroData.Count; i++)
+        for (int i = 0; i < HippieManager.Instance.m_tUserData.vHeroData.Count; i++)
         {
-            if (HippieManager.Instance.m_tUesrData.vHeroData[i].nUid == m_tOneItemData.tHeroData.nUid)
+            if (HippieManager.Instance.m_tUserData.vHeroData[i].nUid == m_tOneItemData.tHeroData.nUid)
             {
                 // SaveHeroData is copied out, changed, and written back, as the write-back implies
                 // a value type.
-                SaveHeroData yy = HippieManager.Instance.m_tUesrData.vHeroData[i];
+                SaveHeroData yy = HippieManager.Instance.m_tUserData.vHeroData[i];
                 yy.nLv++;
-                HippieManager.Instance.m_tUesrData.vHeroData[i] = yy;
+                HippieManager.Instance.m_tUserData.vHeroData[i] = yy;
 
                 HippieManager.Instance.m_SaveData.UnAddMaterialCount(id, material);
                 HippieManager.Instance.m_SaveData.SaveJson();

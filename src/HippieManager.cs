@@ -18,7 +18,7 @@ public class HippieManager : MonoBehaviour
     public ConfigManage m_pConfigManage;
     //---------------------------------------
     public GameObject m_pRockerTool; //战斗摇杆
-    public UesrData m_tUesrData;
+    public UserData m_tUserData;
     public bool m_bStartGame = false; //角色是否入场
     public bool m_bShowOffLine = false; //是否显示离线挂机界面
     //---------------------------------------
@@ -50,7 +50,7 @@ public class HippieManager : MonoBehaviour
         m_pVideoAd.InitAdNative();
         //---------------------------------根据GameData.cs---------------------------------
 
-        m_tUesrData = m_SaveData.ReadJson();
+        m_tUserData = m_SaveData.ReadJson();
         OnInTheGame();
     }
 
@@ -226,8 +226,8 @@ public class HippieManager : MonoBehaviour
     {
         // Pre-increment so the first id handed out is one more than the saved value; every id is
         // unique only while nNextUid is saved with the user data.
-        m_tUesrData.nNextUid++;
-        return m_tUesrData.nNextUid;
+        m_tUserData.nNextUid++;
+        return m_tUserData.nNextUid;
     }
 
     public void OnCongratulations(List<OneItemData> tList)
@@ -265,11 +265,11 @@ public class HippieManager : MonoBehaviour
         SaveHeroData data = new SaveHeroData();
         // Returns a fresh empty SaveHeroData rather than null when no hero has this uid, so
         // callers must test the uid themselves.
-        for (int i = 0; i < Instance.m_tUesrData.vHeroData.Count; i++)
+        for (int i = 0; i < Instance.m_tUserData.vHeroData.Count; i++)
         {
-            if (Instance.m_tUesrData.vHeroData[i].nUid == nUid)
+            if (Instance.m_tUserData.vHeroData[i].nUid == nUid)
             {
-                data = Instance.m_tUesrData.vHeroData[i];
+                data = Instance.m_tUserData.vHeroData[i];
                 break;
             }
         }
@@ -315,14 +315,14 @@ public class HippieManager : MonoBehaviour
     }
 
     //显示离线挂机提示
-    public void ShowOffLine(int nGlod)
+    public void ShowOffLine(int nGold)
     {
         m_bShowOffLine = true;
         Transform pUI = GameObject.Find("Canvas").transform.Find("UI");
         GameObject pOffLineObj = Instantiate(Resources.Load("Prefabs/UI/OffLine")) as GameObject;
         pOffLineObj.transform.SetParent(pUI, false);
         pOffLineObj.transform.name = "OffLine";
-        pOffLineObj.GetComponent<OffLine>().UpdateData(nGlod);
+        pOffLineObj.GetComponent<OffLine>().UpdateData(nGold);
     }
 
 
@@ -356,10 +356,10 @@ public class HippieManager : MonoBehaviour
         Transform pTarget = GameObject.Find("Canvas").transform.Find("BaseUI").Find("MainUI").Find("Money"); ;
         for (int i = 0; i < nGold; i++)
         {
-            GameObject pPrefab = Instantiate(Resources.Load("Prefabs/UI/DorpGold")) as GameObject;
+            GameObject pPrefab = Instantiate(Resources.Load("Prefabs/UI/DropGold")) as GameObject;
             pPrefab.transform.SetParent(pUI, false);
             pPrefab.transform.position = pos;
-            pPrefab.GetComponent<DorpGold>().m_posEnd = pTarget.transform.position;
+            pPrefab.GetComponent<DropGold>().m_posEnd = pTarget.transform.position;
         }
     }
 
@@ -373,7 +373,7 @@ public class HippieManager : MonoBehaviour
         long now_time = Instance.m_pConfigManage.GetTime(true);
         // Seconds elapsed since gold was last paid out; the result is capped at 3600, so at most
         // one hour of idle time is ever paid.
-        long nIdleTime = now_time - m_tUesrData.nProfitTime;
+        long nIdleTime = now_time - m_tUserData.nProfitTime;
         if (nIdleTime > 3600)
         {//1小时内有效
             nIdleTime = 3600;
@@ -389,14 +389,14 @@ public class HippieManager : MonoBehaviour
             {//超过10分钟一次性领取
                 // Per second the player earns gold equal to their level; the one-hour cap keeps
                 // this at most 3600*nLv.
-                nGold = (int)nIdleTime * m_tUesrData.nLv;
+                nGold = (int)nIdleTime * m_tUserData.nLv;
                 ShowOffLine(nGold);
             }
             else
             {
-                nGold = (int)nIdleTime * m_tUesrData.nLv;
-                m_tUesrData.nGold += nGold;
-                m_tUesrData.nProfitTime = now_time;
+                nGold = (int)nIdleTime * m_tUserData.nLv;
+                m_tUserData.nGold += nGold;
+                m_tUserData.nProfitTime = now_time;
                 Instance.m_SaveData.SaveJson();
             }
         }

@@ -63,12 +63,12 @@ public class Main : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            OnShowaOutGame();
+            OnShowOutGame();
         }
     }
 
 
-    public void OnShowaOutGame()
+    public void OnShowOutGame()
     {
         Transform pUI = GameObject.Find("Canvas").transform.Find("UI");
         // Any open quit pop-up is replaced, so repeated Back presses never stack copies.

@@ -19,8 +19,8 @@ public class MainUI : MonoBehaviour {
         OnUpdateGold(null);
         // Opens the ZC tab by default, which also plays the click sound.
         OnZK();
-        m_pWinning.text = string.Format("当前收益：{0}/S", HippieManager.Instance.m_tUesrData.nLv);
-        m_pGKText.text = string.Format("联盟等级：{0}", HippieManager.Instance.m_tUesrData.nLv);
+        m_pWinning.text = string.Format("当前收益：{0}/S", HippieManager.Instance.m_tUserData.nLv);
+        m_pGKText.text = string.Format("联盟等级：{0}", HippieManager.Instance.m_tUserData.nLv);
         HippieManager.Instance.CheckGold();
     }
 
@@ -33,21 +33,21 @@ public class MainUI : MonoBehaviour {
     void Update () {
         // m_pGoldText must always hold a plain integer, since it is parsed every frame.
         int nOldGold = int.Parse(m_pGoldText.text);
-        if (nOldGold > HippieManager.Instance.m_tUesrData.nGold)
+        if (nOldGold > HippieManager.Instance.m_tUserData.nGold)
         {
             // Moves about deltaTime×10 of the gap toward the target each frame. The ±1 nudge stops
             // it stalling when the step rounds to zero. For example, going from 100 to 200 at
             // 0.016s steps to 116.
-            int gold = Mathf.FloorToInt(Mathf.Lerp(nOldGold, HippieManager.Instance.m_tUesrData.nGold, Time.deltaTime * 10));
+            int gold = Mathf.FloorToInt(Mathf.Lerp(nOldGold, HippieManager.Instance.m_tUserData.nGold, Time.deltaTime * 10));
             if (gold == nOldGold)
             {
                 gold--;
             }
             m_pGoldText.text = gold.ToString();
         }
-        else if (nOldGold < HippieManager.Instance.m_tUesrData.nGold)
+        else if (nOldGold < HippieManager.Instance.m_tUserData.nGold)
         {
-            int gold = Mathf.FloorToInt(Mathf.Lerp(nOldGold, HippieManager.Instance.m_tUesrData.nGold, Time.deltaTime * 10));
+            int gold = Mathf.FloorToInt(Mathf.Lerp(nOldGold, HippieManager.Instance.m_tUserData.nGold, Time.deltaTime * 10));
             if (gold == nOldGold)
             {
                 gold++;

@@ -22,14 +22,14 @@ public class MiniEnemy : MonoBehaviour
     public Animator m_pAnimator;
     //趋点
     public Vector2 m_vQDpos;
-    public bool m_bMoveTager = false; //是否找目标
+    public bool m_bMoveTarget = false; //是否找目标
     private int m_nCurOrder;  //循环点
 
-    public List<Transform> m_vTagerList; //循环点
+    public List<Transform> m_vTargetList; //循环点
     private void Start()
     {
         //目标列表
-        m_vTagerList = new List<Transform>();
+        m_vTargetList = new List<Transform>();
         //循环点
         m_nCurOrder = int.Parse(transform.name);
 
@@ -69,9 +69,9 @@ public class MiniEnemy : MonoBehaviour
     {
         if (strName == "A1")
         {
-            for (int i = 0; i < m_vTagerList.Count; i++)
+            for (int i = 0; i < m_vTargetList.Count; i++)
             {
-                m_vTagerList[i].GetComponent<Hero>().OnTakeDamage(transform, GetHeroData().nAttack);
+                m_vTargetList[i].GetComponent<Hero>().OnTakeDamage(transform, GetHeroData().nAttack);
             }
         }
     }
@@ -228,22 +228,22 @@ public class MiniEnemy : MonoBehaviour
 
         // A player child named like this enemy is followed directly; otherwise it heads for the
         // farthest child, since only a larger distance replaces the best.
-        Transform pTager = pPlayer.Find(transform.name);
-        if (pTager)
+        Transform pTarget = pPlayer.Find(transform.name);
+        if (pTarget)
         {//直接跟
-            m_vAIpos = pTager.position;
+            m_vAIpos = pTarget.position;
         }
         else
         {
             for (int i = 0; i < pPlayer.childCount; i++)
             {
-                pTager = pPlayer.GetChild(i);
-                float fDis = Vector2.Distance(pTager.position, transform.position);
+                pTarget = pPlayer.GetChild(i);
+                float fDis = Vector2.Distance(pTarget.position, transform.position);
                 //与自己比较
                 if (fBestV < fDis)
                 {
                     fBestV = fDis;
-                    m_vAIpos = pTager.position;
+                    m_vAIpos = pTarget.position;
                 }
             }
         }
@@ -375,13 +375,13 @@ public class MiniEnemy : MonoBehaviour
     }
 
 
-    public void SetTager(bool bTager)
+    public void SetTarget(bool bTarget)
     {
-        m_bTager = bTager;
+        m_bTarget = bTarget;
     }
-    public bool GetTager()
+    public bool GetTarget()
     {
-        return m_bTager;
+        return m_bTarget;
     }
-    private bool m_bTager = false; //是否现在攻击的目标
+    private bool m_bTarget = false; //是否现在攻击的目标
 }

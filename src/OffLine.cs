@@ -36,7 +36,7 @@ public class OffLine : MonoBehaviour
 		// The profit time is reset even without claiming, so the same offline period cannot be
 		// offered again on the next launch.
 		long nTime = HippieManager.Instance.m_pConfigManage.GetTime();
-		HippieManager.Instance.m_tUesrData.nProfitTime = nTime;
+		HippieManager.Instance.m_tUserData.nProfitTime = nTime;
 		HippieManager.Instance.m_SaveData.SaveJson();
 		GameObject.Destroy(gameObject);
     }
@@ -50,8 +50,8 @@ public class OffLine : MonoBehaviour
 		{
 			HippieManager.Instance.m_bShowOffLine = false;
 			long nTime = HippieManager.Instance.m_pConfigManage.GetTime();
-			HippieManager.Instance.m_tUesrData.nGold += m_nGold;
-			HippieManager.Instance.m_tUesrData.nProfitTime = nTime;
+			HippieManager.Instance.m_tUserData.nGold += m_nGold;
+			HippieManager.Instance.m_tUserData.nProfitTime = nTime;
 			HippieManager.Instance.m_SaveData.SaveJson();
 			GameObject.Destroy(gameObject);
 		});

@@ -87,7 +87,7 @@ public class OneItem : MonoBehaviour
         {
 			m_pClass.color = HippieManager.Instance.m_pConfigManage.GetClassColor(m_tOneItemData.tHeroData.nClass);
 			m_pLv.text = "Lv" + m_tOneItemData.tHeroData.nLv.ToString();
-			if (m_tOneItemData.nSunType > 0)
+			if (m_tOneItemData.nSubType > 0)
 			{
 				m_pLv.gameObject.SetActive(true);
 				Transform pIcon = transform.Find("SX");

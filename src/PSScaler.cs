@@ -15,8 +15,8 @@ public class PSScaler : MonoBehaviour
     private void Reset()
     {
         // GetComponentsInChildren also returns a particle system on this object itself.
-        ParticleSystem[] vSysteam = transform.GetComponentsInChildren<ParticleSystem>();
-        foreach (ParticleSystem s in vSysteam)
+        ParticleSystem[] vSystem = transform.GetComponentsInChildren<ParticleSystem>();
+        foreach (ParticleSystem s in vSystem)
         {
             var main = s.main;
             main.scalingMode  = ParticleSystemScalingMode.Local;
@@ -28,8 +28,8 @@ public class PSScaler : MonoBehaviour
 
     void Start()
     {
-        ParticleSystem[] vSysteam = transform.GetComponentsInChildren<ParticleSystem>();
-        foreach (ParticleSystem s in vSysteam)
+        ParticleSystem[] vSystem = transform.GetComponentsInChildren<ParticleSystem>();
+        foreach (ParticleSystem s in vSystem)
         {
             var main = s.main;
             main.scalingMode  = ParticleSystemScalingMode.Local;

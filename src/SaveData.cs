@@ -25,7 +25,7 @@ public class SaveData
            File.Create(JsonPath()).Dispose();
         }
         Debug.Log(JsonPath());
-        string strJson = JsonUtility.ToJson(HippieManager.Instance.m_tUesrData, true);
+        string strJson = JsonUtility.ToJson(HippieManager.Instance.m_tUserData, true);
         //对数据加密
         strJson = StrEncryption(strJson, strReKey);
 
@@ -36,14 +36,14 @@ public class SaveData
         Debug.Log("保存成功");
     }
 
-    public UesrData ReadJson()
+    public UserData ReadJson()
     {
         
         if (File.Exists(JsonPath()))
         {
             string str = File.ReadAllText(JsonPath());
             str = ReStrEncryption(str, strReKey);
-            UesrData oData = JsonUtility.FromJson<UesrData>(str);
+            UserData oData = JsonUtility.FromJson<UserData>(str);
             // A file saved on another device is dropped and a fresh profile returned; nothing from
             // it is merged.
             if (oData.strUId != SystemInfo.deviceUniqueIdentifier)
@@ -60,55 +60,55 @@ public class SaveData
         
     }
 
-    public UesrData GetInitUserData()
+    public UserData GetInitUserData()
     {
-        UesrData tUesrData = new UesrData();
-        tUesrData.strUId            = SystemInfo.deviceUniqueIdentifier;
-        tUesrData.bNew              = true;
-        tUesrData.nNextUid          = 0;
-        tUesrData.nLv               = 1;
-        tUesrData.nGold             = 100;
-        tUesrData.nWinningStreak    = 0;
-        tUesrData.vTask             = new List<int>();
+        UserData tUserData = new UserData();
+        tUserData.strUId            = SystemInfo.deviceUniqueIdentifier;
+        tUserData.bNew              = true;
+        tUserData.nNextUid          = 0;
+        tUserData.nLv               = 1;
+        tUserData.nGold             = 100;
+        tUserData.nWinningStreak    = 0;
+        tUserData.vTask             = new List<int>();
         // One task counter per boss ID in the config.
         for (int i = 0; i < HippieManager.Instance.m_pConfigManage.m_vBossID.Length; i++)
         {
-            tUesrData.vTask.Add(0);
+            tUserData.vTask.Add(0);
         }
-        tUesrData.nADTime           = HippieManager.Instance.m_pConfigManage.GetTime(true);
-        tUesrData.nProfitTime       = tUesrData.nADTime;        //第一次登录的时候奖励时间与广告时间一致，不计算预结算
-        tUesrData.nADCount          = 50;
-        tUesrData.vHeroData         = new List<SaveHeroData>();
-        tUesrData.vBossData         = new List<SaveHeroData>();
-        tUesrData.vCurHeroID        = new List<int>();
-        tUesrData.vMaterialCount    = new List<int>();
+        tUserData.nADTime           = HippieManager.Instance.m_pConfigManage.GetTime(true);
+        tUserData.nProfitTime       = tUserData.nADTime;        //第一次登录的时候奖励时间与广告时间一致，不计算预结算
+        tUserData.nADCount          = 50;
+        tUserData.vHeroData         = new List<SaveHeroData>();
+        tUserData.vBossData         = new List<SaveHeroData>();
+        tUserData.vCurHeroID        = new List<int>();
+        tUserData.vMaterialCount    = new List<int>();
         // Five material slots; AddMaterialCount takes 1-based ids, so valid ids are 1 to 5.
         for (int i = 0; i < 5; i++)
         {
-            tUesrData.vMaterialCount.Add(0);
+            tUserData.vMaterialCount.Add(0);
         }
         // Eight team slots; 0 marks an empty slot. The starter list below must not hold more than
         // eight ids.
         for (int i = 0; i < 8; i++)
         {
-            tUesrData.vCurHeroID.Add(0);
+            tUserData.vCurHeroID.Add(0);
         }
         int[] vID = { 1, 42, 17, 24, 64, 65 };
         for (int i = 0; i < vID.Length; i++)
         {
             // Pre-increment makes hero uids start at 1, so 0 never names an owned hero; boss
             // entries use uid 0.
-            tUesrData.nNextUid++;
-            tUesrData.vHeroData.Add(GetSaveHeroData(vID[i], 1, 1, tUesrData.nNextUid));
-            tUesrData.vCurHeroID[i] = tUesrData.nNextUid;
+            tUserData.nNextUid++;
+            tUserData.vHeroData.Add(GetSaveHeroData(vID[i], 1, 1, tUserData.nNextUid));
+            tUserData.vCurHeroID[i] = tUserData.nNextUid;
         }
         for (int i = 0; i < 1; i++)
         {
             // The int Random.Range excludes its upper bound, so the boss id is 1 to 10.
-            tUesrData.vBossData.Add(GetSaveHeroData(Random.Range(1, 11), 1, 1,0));
+            tUserData.vBossData.Add(GetSaveHeroData(Random.Range(1, 11), 1, 1,0));
         }
 
-        return tUesrData;
+        return tUserData;
     }
 
     private SaveHeroData GetSaveHeroData(int nId , int nLv, int nClass, int nUid = 0)
@@ -123,7 +123,7 @@ public class SaveData
         {
             // A level of 0 becomes a random value from player level minus 9 to player level,
             // clamped to at least 1. For example, player level 5 gives 1 to 5.
-            nLv = Random.Range(HippieManager.Instance.m_tUesrData.nLv-9, HippieManager.Instance.m_tUesrData.nLv+1);
+            nLv = Random.Range(HippieManager.Instance.m_tUserData.nLv-9, HippieManager.Instance.m_tUserData.nLv+1);
             if (nLv < 1 ) {  nLv = 1; }
         }
         SaveHeroData tHeroData      = new SaveHeroData();
@@ -139,7 +139,7 @@ public class SaveData
     public SaveHeroData AddHeroData(int nId, int nLv, int nClass = 1)
     {
         SaveHeroData tHeroData      = GetSaveHeroData(nId, nLv, nClass, HippieManager.Instance.GetNextUid());
-        HippieManager.Instance.m_tUesrData.vHeroData.Add(tHeroData);
+        HippieManager.Instance.m_tUserData.vHeroData.Add(tHeroData);
         return tHeroData;
     }
     //增加道具数量
@@ -147,17 +147,17 @@ public class SaveData
     {
         // nId is 1-based; a value outside 1 to vMaterialCount.Count throws
         // ArgumentOutOfRangeException.
-        HippieManager.Instance.m_tUesrData.vMaterialCount[nId - 1] += nCount;     
+        HippieManager.Instance.m_tUserData.vMaterialCount[nId - 1] += nCount;     
     }
 
     public void UnAddHeroData(int nUid)
     {
-        for (int i = 0; i < HippieManager.Instance.m_tUesrData.vHeroData.Count; i++)
+        for (int i = 0; i < HippieManager.Instance.m_tUserData.vHeroData.Count; i++)
         {
-            if (HippieManager.Instance.m_tUesrData.vHeroData[i].nUid == nUid)
+            if (HippieManager.Instance.m_tUserData.vHeroData[i].nUid == nUid)
             {
                 // Only the first hero with this uid is removed.
-                HippieManager.Instance.m_tUesrData.vHeroData.RemoveAt(i);
+                HippieManager.Instance.m_tUserData.vHeroData.RemoveAt(i);
                 break;
             }
                 
@@ -167,19 +167,19 @@ public class SaveData
     public void UnAddMaterialCount(int nId, int nCount)
     {
         // If the stock is too low, nothing is subtracted and no error is reported.
-        if (HippieManager.Instance.m_tUesrData.vMaterialCount[nId - 1] >= nCount)
+        if (HippieManager.Instance.m_tUserData.vMaterialCount[nId - 1] >= nCount)
         {
-            HippieManager.Instance.m_tUesrData.vMaterialCount[nId - 1] -= nCount;
+            HippieManager.Instance.m_tUserData.vMaterialCount[nId - 1] -= nCount;
         }
             
     }
 
     public void UpdateBossData()
     {
-        HippieManager.Instance.m_tUesrData.vBossData.Clear();
+        HippieManager.Instance.m_tUserData.vBossData.Clear();
         for (int i = 0; i < 1; i++)
         {
-            HippieManager.Instance.m_tUesrData.vBossData.Add(GetSaveHeroData(Random.Range(1, 11), 1,1,0));
+            HippieManager.Instance.m_tUserData.vBossData.Add(GetSaveHeroData(Random.Range(1, 11), 1,1,0));
         }
     }
 

@@ -38,21 +38,21 @@ public class Settlement : MonoBehaviour
 	{
 		// The level advances only when the highest unlocked level is cleared, and it is capped at
 		// 1000.
-		if (bWin && HippieManager.Instance.m_tPrewarData.nCurLv >= HippieManager.Instance.m_tUesrData.nLv)
+		if (bWin && HippieManager.Instance.m_tPrewarData.nCurLv >= HippieManager.Instance.m_tUserData.nLv)
 		{
-			HippieManager.Instance.m_tUesrData.nLv++;
-			if (HippieManager.Instance.m_tUesrData.nLv > 1000)
+			HippieManager.Instance.m_tUserData.nLv++;
+			if (HippieManager.Instance.m_tUserData.nLv > 1000)
 			{
-				HippieManager.Instance.m_tUesrData.nLv = 1000;
+				HippieManager.Instance.m_tUserData.nLv = 1000;
 			}
 			int nCurLv = HippieManager.Instance.m_tPrewarData.nCurLv;
 			// Quests are indexed by level minus 1. A quest moves from 0 to 1 (claimable) but is
 			// never reset from 2 (claimed).
-			if (HippieManager.Instance.m_tUesrData.vTask.Count >= nCurLv)
+			if (HippieManager.Instance.m_tUserData.vTask.Count >= nCurLv)
 			{
-				if (HippieManager.Instance.m_tUesrData.vTask[nCurLv - 1] == 0)
+				if (HippieManager.Instance.m_tUserData.vTask[nCurLv - 1] == 0)
 				{
-					HippieManager.Instance.m_tUesrData.vTask[nCurLv - 1] = 1;
+					HippieManager.Instance.m_tUserData.vTask[nCurLv - 1] = 1;
 				}
 			}
 		}

@@ -15,7 +15,7 @@ public class Shop : MonoBehaviour
 
 	void UpdateUI()
 	{
-		int nLv = HippieManager.Instance.m_tUesrData.nLv;
+		int nLv = HippieManager.Instance.m_tUserData.nLv;
 		Transform pJB = transform.Find("JB");
 		Transform pBG = transform.Find("BG");
 		pJB.Find("GoldCount").GetComponent<Text>().text = "+" + (nLv * 1000).ToString();
@@ -44,8 +44,8 @@ public class Shop : MonoBehaviour
 
 	public void OnAD()
 	{
-		int nCount = HippieManager.Instance.m_tUesrData.nLv * 1000;
-		HippieManager.Instance.m_tUesrData.nGold += nCount;
+		int nCount = HippieManager.Instance.m_tUserData.nLv * 1000;
+		HippieManager.Instance.m_tUserData.nGold += nCount;
 		HippieManager.Instance.m_SaveData.SaveJson();
 
 		OneItemData pOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(1, 1, 1, 1);
@@ -64,25 +64,25 @@ public class Shop : MonoBehaviour
 	public void OnBuyBX()
 	{
 		HippieManager.Instance.m_pSoundManager.PlaySoundEffect("Sound/click", false);
-		int nCount = HippieManager.Instance.m_tUesrData.nLv * 500;
-		if (HippieManager.Instance.m_tUesrData.nGold < nCount)
+		int nCount = HippieManager.Instance.m_tUserData.nLv * 500;
+		if (HippieManager.Instance.m_tUserData.nGold < nCount)
 		{
 			HippieManager.Instance.ShowTextTips("金币不够！");
 			return;
 		}
 		// Gold is deducted before any rolls. Rewards are granted directly while the list is built,
 		// and the list is only for display.
-		HippieManager.Instance.m_tUesrData.nGold -= nCount;
+		HippieManager.Instance.m_tUserData.nGold -= nCount;
 
 		int nHeroId = HippieManager.Instance.m_pConfigManage.m_vHeroID[Random.Range(0, HippieManager.Instance.m_pConfigManage.m_vHeroID.Count)];
-		int nLv = HippieManager.Instance.m_tUesrData.nLv;
+		int nLv = HippieManager.Instance.m_tUserData.nLv;
 		int nCount2 = 1;
 		List<OneItemData> vList = new List<OneItemData>();
-		int nRambom = Random.Range(0, 5);
+		int nRandom = Random.Range(0, 5);
 		for (int i = 0;i < 5;i++)
 		{
 
-			if (i == nRambom)
+			if (i == nRandom)
 			{
 				SaveHeroData tSaveHeroData = HippieManager.Instance.m_SaveData.AddHeroData(nHeroId, nLv, nCount2);
 				vList.Add(HippieManager.Instance.m_pConfigManage.GetOneItemData(tSaveHeroData));
@@ -94,7 +94,7 @@ public class Shop : MonoBehaviour
 				{
 					// At level 10 the price is 5000, so a gold slot gives 200 to 500.
 					int nJinbi = (int)(nCount * Random.Range(0.04f, 0.1f));
-					HippieManager.Instance.m_tUesrData.nGold += nJinbi;
+					HippieManager.Instance.m_tUserData.nGold += nJinbi;
 					OneItemData pOne = HippieManager.Instance.m_pConfigManage.GetOneItemData(1, 1, 1, 1);
 					pOne.nCount = nJinbi;
 					vList.Add(pOne);
@@ -102,7 +102,7 @@ public class Shop : MonoBehaviour
 				else
 				{
 					int nID = Random.Range(1, 6);
-					int nCount3 = Random.Range(1, HippieManager.Instance.m_tUesrData.nLv + 1);
+					int nCount3 = Random.Range(1, HippieManager.Instance.m_tUserData.nLv + 1);
 					HippieManager.Instance.m_SaveData.AddMaterialCount(nID, nCount3);
 					OneItemData pOne = HippieManager.Instance.m_pConfigManage.GetOneItemData(2, nID, 1, 1);
 					pOne.nCount = nCount3;

@@ -19,7 +19,7 @@ public class TaskUI : MonoBehaviour
 		}
 		m_pList.transform.DetachChildren();
 
-		for (int i = 0; i < HippieManager.Instance.m_tUesrData.vTask.Count; i++)
+		for (int i = 0; i < HippieManager.Instance.m_tUserData.vTask.Count; i++)
 		{
 			GameObject pItem1 = GameObject.Instantiate(Resources.Load("Prefabs/UI/TaskItem") as GameObject);
 			pItem1.transform.SetParent(m_pList.transform, false);
@@ -29,7 +29,7 @@ public class TaskUI : MonoBehaviour
 			OneItemData pClone = HippieManager.Instance.m_pConfigManage.GetOneItemData((int)OBJITEM.HERO, tHeroData.nId, tHeroData.nLv, tHeroData.nClass);
 
 			pItem1.GetComponent<TaskItem>().m_nId = nId;
-			pItem1.GetComponent<TaskItem>().m_nState = HippieManager.Instance.m_tUesrData.vTask[i];
+			pItem1.GetComponent<TaskItem>().m_nState = HippieManager.Instance.m_tUserData.vTask[i];
 			pItem1.GetComponent<TaskItem>().SetTouchBC(OnTouchItem);
 			pItem1.GetComponent<TaskItem>().SetOneItem(pClone);
 		}
@@ -62,8 +62,8 @@ public class TaskUI : MonoBehaviour
 		int nId = pObj.GetComponent<TaskItem>().m_nId;
 		// State 2 marks the quest as claimed. The button is hidden after the rebuild, so the
 		// reward cannot be paid twice through this row.
-		HippieManager.Instance.m_tUesrData.vTask[nId - 1] = 2;
-		HippieManager.Instance.m_tUesrData.nGold += HippieManager.Instance.m_pConfigManage.GetTaskGold(nId);
+		HippieManager.Instance.m_tUserData.vTask[nId - 1] = 2;
+		HippieManager.Instance.m_tUserData.nGold += HippieManager.Instance.m_pConfigManage.GetTaskGold(nId);
 		HippieManager.Instance.m_SaveData.SaveJson();
 
 		UpdateList();

@@ -52,11 +52,11 @@ public class ZCItem : MonoBehaviour
 
         // Only the row whose id equals the player's level is marked new. At level 1 its button
         // image also pulses, 2.6 seconds per cycle, until the row is destroyed.
-        if (m_nId == HippieManager.Instance.m_tUesrData.nLv)
+        if (m_nId == HippieManager.Instance.m_tUserData.nLv)
         {
             m_pNew.gameObject.SetActive(true);
 
-            if (HippieManager.Instance.m_tUesrData.nLv == 1)
+            if (HippieManager.Instance.m_tUserData.nLv == 1)
             {
                 m_pBtn.Find("Image").gameObject.SetActive(true);
 
@@ -67,7 +67,7 @@ public class ZCItem : MonoBehaviour
                 seq.SetLink(gameObject);
             }
         }
-        else if (m_nId == HippieManager.Instance.m_tUesrData.nLv + 1)
+        else if (m_nId == HippieManager.Instance.m_tUserData.nLv + 1)
         {
             m_pNew.gameObject.SetActive(false);
             m_pBtn.gameObject.SetActive(false);

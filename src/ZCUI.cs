@@ -41,13 +41,13 @@ public class ZCUI : MonoBehaviour
         ClearAllChild(m_pList.transform);
 
         // Sorts the shared saved hero list in place by id.
-        HippieManager.Instance.m_tUesrData.vHeroData.Sort(delegate (SaveHeroData x, SaveHeroData y) {
+        HippieManager.Instance.m_tUserData.vHeroData.Sort(delegate (SaveHeroData x, SaveHeroData y) {
             return x.nId.CompareTo(y.nId);
         });
 
         // Shows the next stage and the levels below it, newest first, at most 10 rows. At level 3
         // this gives rows 4 down to 1; at level 20, rows 21 down to 12. Stage 0 is never listed.
-        int nFirst = HippieManager.Instance.m_tUesrData.nLv + 1;
+        int nFirst = HippieManager.Instance.m_tUserData.nLv + 1;
 
         int nLast = nFirst - 10;
         if (nLast < 0)

@@ -120,7 +120,7 @@ public class BattleTests : GameTest
     public void WinningTheHighestStageRaisesTheLevelAndPaysRewards()
     {
         StartStage(1);
-        int nGold = M.m_tUesrData.nGold;
+        int nGold = M.m_tUserData.nGold;
         int nTaps = PlayToEnd();
         Assert.InRange(nTaps, 3, 20);
         Assert.True(Scene.Find(SETTLE + "/Title1").gameObject.activeSelf);
@@ -128,15 +128,15 @@ public class BattleTests : GameTest
         Assert.Equal("0/" + Prewar.tBossData.nHP, TextAt(BATTLE + "/HPB_Text"));
         OneItemData[] vReward = Scene.Find(SETTLE + "/List").GetComponentsInChildren<OneItem>().Select(o => o.GetOneItemData()).ToArray();
         Assert.Equal(4, vReward.Length);
-        Assert.Equal(nGold + vReward.Where(r => r.nMainType == 1).Sum(r => r.nCount), M.m_tUesrData.nGold);
-        Assert.Equal(vReward.Where(r => r.nMainType == 2).Sum(r => r.nCount), M.m_tUesrData.vMaterialCount.Sum());
-        Assert.Equal(2, M.m_tUesrData.nLv);
-        Assert.Equal(1, M.m_tUesrData.vTask[0]);
-        nGold = M.m_tUesrData.nGold;
+        Assert.Equal(nGold + vReward.Where(r => r.nMainType == 1).Sum(r => r.nCount), M.m_tUserData.nGold);
+        Assert.Equal(vReward.Where(r => r.nMainType == 2).Sum(r => r.nCount), M.m_tUserData.vMaterialCount.Sum());
+        Assert.Equal(2, M.m_tUserData.nLv);
+        Assert.Equal(1, M.m_tUserData.vTask[0]);
+        nGold = M.m_tUserData.nGold;
 
         Click(SETTLE + "/OnClose");
         Host.Run(2);
-        UesrData t = M.m_SaveData.ReadJson();
+        UserData t = M.m_SaveData.ReadJson();
         Assert.Equal((2, 1), (t.nLv, t.vTask[0]));
         Assert.True(t.nGold >= nGold);
         Assert.Equal("联盟等级：2", TextAt("Canvas/BaseUI/MainUI/GK"));
@@ -152,22 +152,22 @@ public class BattleTests : GameTest
         Host.Run(3);
         Assert.True(Scene.Find(SETTLE + "/Title2").gameObject.activeSelf);
         Assert.False(Scene.Find(SETTLE + "/Title1").gameObject.activeSelf);
-        Assert.Equal(1, M.m_tUesrData.nLv);
-        Assert.Equal(0, M.m_tUesrData.vTask[0]);
+        Assert.Equal(1, M.m_tUserData.nLv);
+        Assert.Equal(0, M.m_tUserData.vTask[0]);
     }
 
     [Fact]
     public void OnlyTheHighestOpenStageRaisesTheLevel()
     {
-        M.m_tUesrData.nLv = 3;
+        M.m_tUserData.nLv = 3;
         Prewar.nCurLv = 2;
         M.ShowSettlement(true, new System.Collections.Generic.List<OneItemData>());
-        Assert.Equal(3, M.m_tUesrData.nLv);
-        Assert.Equal(0, M.m_tUesrData.vTask[1]);
+        Assert.Equal(3, M.m_tUserData.nLv);
+        Assert.Equal(0, M.m_tUserData.vTask[1]);
         Assert.True(Scene.Find("Canvas/UI/Settlement(Clone)/Text").gameObject.activeSelf);
         Prewar.nCurLv = 3;
         M.ShowSettlement(true, new System.Collections.Generic.List<OneItemData>());
-        Assert.Equal((4, 1), (M.m_tUesrData.nLv, M.m_tUesrData.vTask[2]));
+        Assert.Equal((4, 1), (M.m_tUserData.nLv, M.m_tUserData.vTask[2]));
     }
 
     [Fact]
@@ -234,7 +234,7 @@ public class BattleTests : GameTest
     public void TaskTabPaysAWonStageOnce()
     {
         const string LIST = "Canvas/BaseUI/MainUI/MiniUI/Task(Clone)/Scroll/List";
-        M.m_tUesrData.vTask[0] = 1;
+        M.m_tUserData.vTask[0] = 1;
         Click("Canvas/BaseUI/MainUI/OnRW");
         Host.Run(0.2f);
         Assert.Equal(Config.m_vBossID.Length, Scene.Find(LIST).childCount);
@@ -246,7 +246,7 @@ public class BattleTests : GameTest
         Host.Run(0.2f);
         Assert.Equal("已领取", TextAt(LIST + "/[0]/State"));
         Assert.False(Scene.Find(LIST + "/[0]/OnTouch").gameObject.activeSelf);
-        UesrData t = M.m_SaveData.ReadJson();
+        UserData t = M.m_SaveData.ReadJson();
         Assert.Equal((1100, 2), (t.nGold, t.vTask[0]));
     }
 }

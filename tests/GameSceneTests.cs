@@ -39,7 +39,7 @@ public class GameSceneTests : GameTest
         int[] vID = { 8, 22, 36, 50, 10, 38 };
         for (int i = 0; i < 6; i++)
         {
-            M.m_tUesrData.vCurHeroID[i] = M.m_SaveData.AddHeroData(vID[i], 1).nUid;
+            M.m_tUserData.vCurHeroID[i] = M.m_SaveData.AddHeroData(vID[i], 1).nUid;
         }
         M.OnInTheGame();
         Host.Run(1);
@@ -49,8 +49,8 @@ public class GameSceneTests : GameTest
         Assert.Equal((3, 1), (vEffect[13].nCount, vEffect[13].nLv));
         Assert.Equal(5f, vEffect[10].fValue);
         List<HeroData> vHero = M.m_tPrewarData.vHeroData;
-        AssertStats(Raised(Config.GetHeroData(0, 0, 0, M.m_tUesrData.vCurHeroID[0]), 15, 5, 0), vHero[0]);
-        AssertStats(Raised(Config.GetHeroData(0, 0, 0, M.m_tUesrData.vCurHeroID[5]), 0, 5, 0), vHero[5]);
+        AssertStats(Raised(Config.GetHeroData(0, 0, 0, M.m_tUserData.vCurHeroID[0]), 15, 5, 0), vHero[0]);
+        AssertStats(Raised(Config.GetHeroData(0, 0, 0, M.m_tUserData.vCurHeroID[5]), 0, 5, 0), vHero[5]);
         Assert.Equal(6, Scene.Find("GameScene/UI/Player").childCount);
     }
 }

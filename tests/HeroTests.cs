@@ -88,11 +88,11 @@ public class HeroTests : GameTest
         M.m_SaveData.AddMaterialCount(1, 1000);
         SaveHeroData tHero = M.GetSaveHeroData(1);
         tHero.nLv = 10;
-        M.m_tUesrData.vHeroData[0] = tHero;
+        M.m_tUserData.vHeroData[0] = tHero;
         OpenTips(0);
         Click(TIPS + "/OnSJ");
         Assert.Equal(10, M.GetSaveHeroData(1).nLv);
-        Assert.Equal(1005, M.m_tUesrData.vMaterialCount[0]);
+        Assert.Equal(1005, M.m_tUserData.vMaterialCount[0]);
     }
 
     [Fact]
@@ -102,7 +102,7 @@ public class HeroTests : GameTest
         OpenTips(0);
         Click(TIPS + "/OnFJ");
         Assert.Equal("不能分解出战英雄!", LastNews);
-        Assert.Equal(7, M.m_tUesrData.vHeroData.Count);
+        Assert.Equal(7, M.m_tUserData.vHeroData.Count);
 
         OpenTips(6);
         Click(TIPS + "/OnFJ");
@@ -125,14 +125,14 @@ public class HeroTests : GameTest
         SaveHeroData tHero = M.GetSaveHeroData(nUid);
         tHero.nClass = 7;
         tHero.nLv = 50;
-        M.m_tUesrData.vHeroData[M.m_tUesrData.vHeroData.FindIndex(h => h.nUid == nUid)] = tHero;
+        M.m_tUserData.vHeroData[M.m_tUserData.vHeroData.FindIndex(h => h.nUid == nUid)] = tHero;
         OpenTips(6);
         Click(TIPS + "/OnJJ");
         Assert.Equal("阶级已满！", LastNews);
 
         tHero.nClass = 1;
         tHero.nLv = 10;
-        M.m_tUesrData.vHeroData[M.m_tUesrData.vHeroData.FindIndex(h => h.nUid == nUid)] = tHero;
+        M.m_tUserData.vHeroData[M.m_tUserData.vHeroData.FindIndex(h => h.nUid == nUid)] = tHero;
         int nCopy1 = M.m_SaveData.AddHeroData(1, 1).nUid;
         int nCopy2 = M.m_SaveData.AddHeroData(1, 1).nUid;
         M.m_SaveData.AddHeroData(1, 1, 2);

@@ -6,7 +6,7 @@ public class SaveDataTests : GameTest
     [Fact]
     public void NewProfileHasSixStartersGoldAndATaskPerBoss()
     {
-        UesrData t = M.m_tUesrData;
+        UserData t = M.m_tUserData;
         Assert.Equal(100, t.nGold);
         Assert.Equal(1, t.nLv);
         Assert.Equal(6, t.vHeroData.Count);
@@ -19,12 +19,12 @@ public class SaveDataTests : GameTest
     [Fact]
     public void ProfileIsSavedAndReadBack()
     {
-        M.m_tUesrData.nGold = 1234;
+        M.m_tUserData.nGold = 1234;
         M.m_SaveData.AddHeroData(30, 5, 2);
         M.m_SaveData.AddMaterialCount(3, 7);
         M.m_SaveData.SaveJson();
 
-        UesrData t = M.m_SaveData.ReadJson();
+        UserData t = M.m_SaveData.ReadJson();
         Assert.Equal(1234, t.nGold);
         Assert.Equal(7, t.vMaterialCount[2]);
         SaveHeroData h = t.vHeroData[6];
@@ -35,11 +35,11 @@ public class SaveDataTests : GameTest
     [Fact]
     public void SaveFromAnotherDeviceIsDropped()
     {
-        M.m_tUesrData.nGold = 999;
-        M.m_tUesrData.strUId = "another device";
+        M.m_tUserData.nGold = 999;
+        M.m_tUserData.strUId = "another device";
         M.m_SaveData.SaveJson();
 
-        UesrData t = M.m_SaveData.ReadJson();
+        UserData t = M.m_SaveData.ReadJson();
         Assert.Equal(100, t.nGold);
         Assert.Equal(SystemInfo.deviceUniqueIdentifier, t.strUId);
     }

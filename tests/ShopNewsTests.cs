@@ -26,7 +26,7 @@ public class ShopNewsTests : GameTest
         Assert.Equal("1级补给宝箱", TextAt(SHOP + "/BG/Text"));
         Assert.Equal("机率获得：金币，升级素材，1级英雄", TextAt(SHOP + "/BG/Content"));
         Assert.Equal("-500", TextAt(SHOP + "/BG/Gold/Text"));
-        M.m_tUesrData.nLv = 3;
+        M.m_tUserData.nLv = 3;
         OpenShop();
         Assert.Equal(("+3000", "-1500"), (TextAt(SHOP + "/JB/GoldCount"), TextAt(SHOP + "/BG/Gold/Text")));
     }
@@ -34,7 +34,7 @@ public class ShopNewsTests : GameTest
     [Fact]
     public void BuyingGoldPaysLevelTimesAThousand()
     {
-        M.m_tUesrData.nLv = 2;
+        M.m_tUserData.nLv = 2;
         OpenShop();
         Click(SHOP + "/JB/OnBuyGold");
         Host.Run(1);
@@ -47,19 +47,19 @@ public class ShopNewsTests : GameTest
     public void ChestNeedsItsPriceAndCreditsFiveRewards()
     {
         OpenShop();
-        M.m_tUesrData.nGold = 499;
+        M.m_tUserData.nGold = 499;
         Click(SHOP + "/BG/OnBuyBX");
         Assert.Equal("金币不够！", M.m_vNews.Last());
-        Assert.Equal((499, 6), (M.m_tUesrData.nGold, M.m_tUesrData.vHeroData.Count));
+        Assert.Equal((499, 6), (M.m_tUserData.nGold, M.m_tUserData.vHeroData.Count));
 
-        M.m_tUesrData.nGold = 500;
+        M.m_tUserData.nGold = 500;
         Click(SHOP + "/BG/OnBuyBX");
         Host.Run(1);
         OneItemData[] vReward = Scene.Find(CONG).GetComponentsInChildren<OneItem>().Select(o => o.GetOneItemData()).ToArray();
         Assert.Equal(5, vReward.Length);
         OneItemData tHero = Assert.Single(vReward, r => r.nMainType == 3);
         Assert.Equal(1, tHero.tHeroData.nLv);
-        UesrData t = M.m_SaveData.ReadJson();
+        UserData t = M.m_SaveData.ReadJson();
         Assert.Equal(vReward.Where(r => r.nMainType == 1).Sum(r => r.nCount), t.nGold);
         Assert.Equal(vReward.Where(r => r.nMainType == 2).Sum(r => r.nCount), t.vMaterialCount.Sum());
         Assert.Equal(tHero.tHeroData.nUid, t.vHeroData.Last().nUid);

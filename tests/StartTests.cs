@@ -41,7 +41,7 @@ public class StartTests : GameTest
         Transform pEnemy = Scene.Find("GameScene/UI/Enemy");
         Assert.Equal(6, pEnemy.childCount);
         Assert.All(pEnemy.GetComponentsInChildren<MiniEnemy>(), e => Assert.Contains(e.name, "123456"));
-        M.m_tUesrData.nProfitTime = Now - 100;
+        M.m_tUserData.nProfitTime = Now - 100;
 
         bool bStruck = false;
         for (int i = 0; i < 900 && !bStruck; i++)
@@ -51,8 +51,8 @@ public class StartTests : GameTest
         }
         Assert.True(bStruck);
         Host.Run(20);
-        Assert.InRange(M.m_tUesrData.nGold, 200, 250);
-        Assert.Equal(M.m_tUesrData.nGold, M.m_SaveData.ReadJson().nGold);
+        Assert.InRange(M.m_tUserData.nGold, 200, 250);
+        Assert.Equal(M.m_tUserData.nGold, M.m_SaveData.ReadJson().nGold);
         Assert.True(int.Parse(TextAt(MAIN + "/Money/Text")) > 100);
     }
 
@@ -60,8 +60,8 @@ public class StartTests : GameTest
     public void SecondStartReadsTheSave()
     {
         Host.Run(1);
-        M.m_tUesrData.nGold = 5000;
-        M.m_tUesrData.nLv = 4;
+        M.m_tUserData.nGold = 5000;
+        M.m_tUserData.nLv = 4;
         M.m_SaveData.SaveJson();
 
         Restart();
@@ -73,7 +73,7 @@ public class StartTests : GameTest
     private static void StartAfterIdle(long nIdle)
     {
         Host.Run(1);
-        M.m_tUesrData.nProfitTime = Now - nIdle;
+        M.m_tUserData.nProfitTime = Now - nIdle;
         M.m_SaveData.SaveJson();
         Restart();
         Host.Run(3);
@@ -102,7 +102,7 @@ public class StartTests : GameTest
         Assert.Equal("+3600金币", TextAt("Canvas/UI/OffLine/Text"));
         Click("Canvas/UI/OffLine/OnClose");
         Host.Run(1);
-        UesrData t = M.m_SaveData.ReadJson();
+        UserData t = M.m_SaveData.ReadJson();
         Assert.Equal(100, t.nGold);
         Assert.InRange(t.nProfitTime, Now - 2, Now);
     }
@@ -112,7 +112,7 @@ public class StartTests : GameTest
     {
         StartAfterIdle(600);
         Assert.Null(Scene.Find("Canvas/UI/OffLine"));
-        Assert.InRange(M.m_tUesrData.nGold, 700, 705);
+        Assert.InRange(M.m_tUserData.nGold, 700, 705);
         Assert.InRange(M.m_SaveData.ReadJson().nProfitTime, Now - 2, Now);
     }
 
@@ -133,10 +133,10 @@ public class StartTests : GameTest
     public void RegainedFocusPaysIdleGold()
     {
         Host.Run(1);
-        M.m_tUesrData.nProfitTime = Now - 60;
+        M.m_tUserData.nProfitTime = Now - 60;
         Host.SendAll("OnApplicationFocus", false);
-        Assert.Equal(100, M.m_tUesrData.nGold);
+        Assert.Equal(100, M.m_tUserData.nGold);
         Host.SendAll("OnApplicationFocus", true);
-        Assert.InRange(M.m_tUesrData.nGold, 160, 162);
+        Assert.InRange(M.m_tUserData.nGold, 160, 162);
     }
 }

@@ -7,7 +7,7 @@ using DG.Tweening;
 /// A coin that fades and scales in, hops a little, then flies along a curve to m_posEnd. When it
 /// lands it plays a sound, asks the manager to check gold, and destroys itself.
 /// </summary>
-public class DorpGold : MonoBehaviour
+public class DropGold : MonoBehaviour
 {
     public Vector3 m_posEnd;
 
