@@ -316,9 +316,9 @@ public class BattleUI : MonoBehaviour
     {
         Transform aCanvas = GameObject.Find("Canvas").transform;
 
-        GameObject AU = Resources.Load("Prefabs/UI/Battle/HareText2") as GameObject;
+        GameObject pTipsTextPrefab = Resources.Load("Prefabs/UI/Battle/HareText2") as GameObject;
 
-        GameObject pTipsText = Instantiate(AU);
+        GameObject pTipsText = Instantiate(pTipsTextPrefab);
         pTipsText.transform.SetParent(aCanvas, false);
 
         Vector3 pos = m_pHPP.transform.position;

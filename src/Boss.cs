@@ -15,7 +15,7 @@ public class Boss : MonoBehaviour
     public int m_nHeroID;
     public Animator m_pAnimator;
     public bool m_bMoveTarget = false;
-    int m_fMaxW = 3;
+    int m_nMaxW = 3;
     float m_fSpeed = 0.5f;
     private int m_nCurOrder;
     public List<Transform> m_vTargetList;

@@ -26,13 +26,13 @@ public class ChoiceHeroList : MonoBehaviour
     //当前阵容有无此英雄
     private bool IsCurHero(int nID, int nUid)
     {
-        bool bHead = false;
+        bool bIs = false;
         for (int i = 0; i < HippieManager.Instance.m_tUserData.vCurHeroID.Count; i++)
         {
             int nCUID = HippieManager.Instance.m_tUserData.vCurHeroID[i];
             if(nCUID == nUid)
             {
-                bHead = true;
+                bIs = true;
                 break;
             }
 
@@ -41,12 +41,12 @@ public class ChoiceHeroList : MonoBehaviour
                 SaveHeroData tData = HippieManager.Instance.GetSaveHeroData(nCUID);
                 if(nID == tData.nId)
                 {
-                    bHead = true;
+                    bIs = true;
                     break;
                 }
             }                    
         }
-        return bHead;
+        return bIs;
     }
 
     private void UpdateList()
@@ -78,11 +78,11 @@ public class ChoiceHeroList : MonoBehaviour
         {
             for (int i = 0; i < nLen; i++)
             {
-                GameObject test = new GameObject();
-                test.AddComponent<Image>();
-                test.transform.parent = m_pList.transform;                
-                test.transform.localScale = new Vector3(1,1,1);
-                test.GetComponent<Image>().color = new Color(0,0,0,0);
+                GameObject obj = new GameObject();
+                obj.AddComponent<Image>();
+                obj.transform.parent = m_pList.transform;                
+                obj.transform.localScale = new Vector3(1,1,1);
+                obj.GetComponent<Image>().color = new Color(0,0,0,0);
             }
         }
 

@@ -247,10 +247,10 @@ public class GameScene : MonoBehaviour
         List<Vector3> vPos = GetPosList();
         for (int i = 0; i < tD.vHeroData.Count; i++)
         {
-            int nLv = tD.vHeroData[i].nId;
+            int nId = tD.vHeroData[i].nId;
             // Empty slots (nId <= 0) are skipped, but the index still picks the position, so each
             // hero keeps its fixed slot.
-            if (nLv > 0)
+            if (nId > 0)
             {
                 HeroData tH = tD.vHeroData[i];
                 GameObject pHero = Instantiate(Resources.Load(string.Format("Prefabs/Hero/Hero_{0}", tD.vHeroData[i].nId)) as GameObject);
@@ -292,13 +292,13 @@ public class GameScene : MonoBehaviour
         }
         PrewarData tD = HippieManager.Instance.m_tPrewarData;
 
-        int[] NpcLv2 = { 7, 8, 9, 10 };
-        // One small foe spawns per child under the Player group, with its type drawn from NpcLv2.
+        int[] vNpcID = { 7, 8, 9, 10 };
+        // One small foe spawns per child under the Player group, with its type drawn from vNpcID.
         int nLen = m_pGS_1.transform.Find("Player").childCount;
         for (int i = 0; i < nLen; i++)
         {
-            int nLv = NpcLv2[Random.Range(0, NpcLv2.Length)];
-            GameObject pHero = Instantiate(Resources.Load(string.Format("Prefabs/Hero/Hero_{0}", nLv)) as GameObject);
+            int nId = vNpcID[Random.Range(0, vNpcID.Length)];
+            GameObject pHero = Instantiate(Resources.Load(string.Format("Prefabs/Hero/Hero_{0}", nId)) as GameObject);
             pHero.transform.parent = pEnemy;
             float py = Random.Range(4f, 6f);
             int nM = i % 2;
@@ -325,8 +325,8 @@ public class GameScene : MonoBehaviour
     void AddPlayer()
     {
         string strTX = "触发:";
-        // Only whether a player is cached; nLv is replaced inside the loop before it is used.
-        int nLv = HippieManager.Instance.GetCurPlayer() ? 1 : 0;
+        // Only whether a player is cached; nId is replaced inside the loop before it is used.
+        int nId = HippieManager.Instance.GetCurPlayer() ? 1 : 0;
         Transform pPlayer = transform.Find("Player");
         for (int i = 0; i < pPlayer.childCount; i++)
         {
@@ -335,8 +335,8 @@ public class GameScene : MonoBehaviour
         PrewarData tD = HippieManager.Instance.m_tPrewarData;
         for (int i = 0; i < tD.vHeroData.Count; i++)
         {
-            nLv = tD.vHeroData[i].nId;
-            if (nLv > 0)
+            nId = tD.vHeroData[i].nId;
+            if (nId > 0)
             {
                 HeroData tH = tD.vHeroData[i];
                 GameObject pHero = Instantiate(Resources.Load(string.Format("Prefabs/Hero/Hero_{0}", tD.vHeroData[i].nId)) as GameObject);
@@ -496,12 +496,12 @@ public class GameScene : MonoBehaviour
         for (int i = 0; i < nLen; i++)
         {
             // Random.Range with int arguments excludes the maximum, so this draws from 1 to 65.
-            int nLv = Random.Range(1, 66);
+            int nId = Random.Range(1, 66);
             int nAllLv = HippieManager.Instance.m_tUserData.nLv;
             // Star level rises by one every ten user levels. For example, level 25 gives star
             // level 3.
             int nStarLv = nAllLv / 10 + 1;
-            HeroData tH = HippieManager.Instance.m_pConfigManage.GetHeroData(nLv, nAllLv, nStarLv);
+            HeroData tH = HippieManager.Instance.m_pConfigManage.GetHeroData(nId, nAllLv, nStarLv);
             if (tH.nId > 0)
             {
                 tH.nCurHP = tH.nHP;
@@ -570,8 +570,8 @@ public class GameScene : MonoBehaviour
         // news.
         for (int i = 0; i < tD.vHeroData.Count; i++)
         {
-            int nLv = tD.vHeroData[i].nId;
-            if (nLv > 0)
+            int nId = tD.vHeroData[i].nId;
+            if (nId > 0)
             {
                 HeroData tH = tD.vHeroData[i];
 

@@ -9,7 +9,7 @@ public class Hero : MonoBehaviour
 	public bool m_bLOR = false;
     private float m_fAttackCD = 0.0f;
     public int m_nHeroID;
-    private int m_fMaxW = 3;
+    private int m_nMaxW = 3;
     private int m_nCurOrder;
     public Animator m_pAnimator = null;
     public Vector2 m_vQDpos;
@@ -155,8 +155,8 @@ public class Hero : MonoBehaviour
                 if(heroTrans.GetComponent<Hero>().m_bDead){
                     continue;
                 }
-                // Player units ignore enemies whose x is beyond m_fMaxW (3).
-                if(heroTrans.position.x > m_fMaxW){
+                // Player units ignore enemies whose x is beyond m_nMaxW (3).
+                if(heroTrans.position.x > m_nMaxW){
 					continue;
 				}
                 float fDis = Vector2.Distance(this.transform.position, heroTrans.position);
@@ -198,37 +198,37 @@ public class Hero : MonoBehaviour
         Hero enemyHero = pEnemy.GetComponent<Hero>();
         HeroData tHeroData = GetHeroData();
         HeroData tEnemyData = enemyHero.GetHeroData();
-        EffectData tHealData = HippieManager.Instance.m_pConfigManage.GetHaloValue(11, m_bEnemy);
+        EffectData tDodge = HippieManager.Instance.m_pConfigManage.GetHaloValue(11, m_bEnemy);
         // Random.Range(0, 100) on ints gives 0 to 99 and the test is <=, so a value of 10 passes
         // on 11 of 100 rolls; 99 or more always passes.
-        if(tHealData.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tHealData.fValue){
+        if(tDodge.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tDodge.fValue){
             // A dodge ends the hit at once: no HP loss, no damage counters, no hit effect.
             nDamage = 0;
-            HippieManager.Instance.AddNews(strHc + tHealData.strDes);
+            HippieManager.Instance.AddNews(strHc + tDodge.strDes);
 
             ShowTextTips(nDamage.ToString());
             return;
         }
         // Aura 6 is read for the attacker's side (!m_bEnemy), unlike the dodge aura, which is read
         // for the defender's side.
-        EffectData tHealData2 = HippieManager.Instance.m_pConfigManage.GetHaloValue(6, !m_bEnemy);
-        if(tHealData2.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tHealData2.fValue){
+        EffectData tCrit = HippieManager.Instance.m_pConfigManage.GetHaloValue(6, !m_bEnemy);
+        if(tCrit.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tCrit.fValue){
             nDamage *= 2;
-            HippieManager.Instance.AddNews(strHc + tHealData2.strDes);
-            EffectData tHealData4 = HippieManager.Instance.m_pConfigManage.GetHaloValue(4, !m_bEnemy);
-            if(tHealData4.fValue > 0){
+            HippieManager.Instance.AddNews(strHc + tCrit.strDes);
+            EffectData tRage = HippieManager.Instance.m_pConfigManage.GetHaloValue(4, !m_bEnemy);
+            if(tRage.fValue > 0){
                 // Aura 4 only adds on top of a crit; with 100 damage, a crit gives 200, and 25
                 // percent more gives 250.
-                nDamage += (int)(nDamage * tHealData4.fValue / 100f);
-                HippieManager.Instance.AddNews(strHc + tHealData4.strDes);
+                nDamage += (int)(nDamage * tRage.fValue / 100f);
+                HippieManager.Instance.AddNews(strHc + tRage.strDes);
             }
         }
-        EffectData tHealData3 = HippieManager.Instance.m_pConfigManage.GetHaloValue(13, !m_bEnemy);
-        if(tHealData3.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tHealData3.fValue){
+        EffectData tCripple = HippieManager.Instance.m_pConfigManage.GetHaloValue(13, !m_bEnemy);
+        if(tCripple.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tCripple.fValue){
             // This roll is separate and stacks with a crit; 100 damage could become 2200 before
             // the element step.
             nDamage *= 11;
-            HippieManager.Instance.AddNews(strHc + tHealData3.strDes);
+            HippieManager.Instance.AddNews(strHc + tCripple.strDes);
         }
 
         // Judged from the attacker's side: 1 means the attacker counters this unit and deals more.
@@ -251,10 +251,10 @@ public class Hero : MonoBehaviour
             // With 250 damage, 1.3 gives (int)325 = 325; with 0.7 it gives 175; the fraction is
             // always dropped.
             nDamage = (int)(nDamage * 1.3f);
-            EffectData tHealData5 = HippieManager.Instance.m_pConfigManage.GetHaloValue(2, !m_bEnemy);
-            if(tHealData5.fValue > 0){
-                nDamage += (int)(nDamage * tHealData5.fValue / 100f);
-                HippieManager.Instance.AddNews(strHc + tHealData5.strDes);
+            EffectData tCounter = HippieManager.Instance.m_pConfigManage.GetHaloValue(2, !m_bEnemy);
+            if(tCounter.fValue > 0){
+                nDamage += (int)(nDamage * tCounter.fValue / 100f);
+                HippieManager.Instance.AddNews(strHc + tCounter.strDes);
             }
         }else if(nKZState == 2){
             nDamage = (int)(nDamage * 0.7f);
@@ -290,29 +290,29 @@ public class Hero : MonoBehaviour
             HippieManager.Instance.m_pSoundManager.PlaySoundEffect("Sound/UI/coin2");
             // Aura 14 is read for the side of the unit that died, and boosts that side's units
             // that carry the aura in either slot.
-            EffectData tHealData5 = HippieManager.Instance.m_pConfigManage.GetHaloValue(14, m_bEnemy);
-            if(tHealData5.fValue > 0){
+            EffectData tRally = HippieManager.Instance.m_pConfigManage.GetHaloValue(14, m_bEnemy);
+            if(tRally.fValue > 0){
                 //死亡触发光环
                 if(m_bEnemy){
                     for(int i = 0; i < HippieManager.Instance.m_tPrewarData.vEnemyData.Count; i++){
                         HeroData tHeroData4 = HippieManager.Instance.m_tPrewarData.vEnemyData[i];
-                        if(tHeroData4.nHalon1 == tHealData5.nID || tHeroData4.nHalon2 == tHealData5.nID){
+                        if(tHeroData4.nHalon1 == tRally.nID || tHeroData4.nHalon2 == tRally.nID){
                             // This is compounding: 100 attack with 20 percent becomes 120, and a
                             // second death makes it 144.
-                            tHeroData4.nAttack += (int)(tHeroData4.nAttack * tHealData5.fValue / 100f);
+                            tHeroData4.nAttack += (int)(tHeroData4.nAttack * tRally.fValue / 100f);
                             HippieManager.Instance.m_tPrewarData.vEnemyData[i] = tHeroData4;
                         }
                     }
                 }else{
                     for(int i = 0; i < HippieManager.Instance.m_tPrewarData.vHeroData.Count; i++){
                         HeroData tHeroData4 = HippieManager.Instance.m_tPrewarData.vHeroData[i];
-                        if(tHeroData4.nHalon1 == tHealData5.nID || tHeroData4.nHalon2 == tHealData5.nID){
-                            tHeroData4.nAttack += (int)(tHeroData4.nAttack * tHealData5.fValue / 100f);
+                        if(tHeroData4.nHalon1 == tRally.nID || tHeroData4.nHalon2 == tRally.nID){
+                            tHeroData4.nAttack += (int)(tHeroData4.nAttack * tRally.fValue / 100f);
                             HippieManager.Instance.m_tPrewarData.vHeroData[i] = tHeroData4;
                         }
                     }
                 }
-                HippieManager.Instance.AddNews(strHc + tHealData5.strDes);
+                HippieManager.Instance.AddNews(strHc + tRally.strDes);
             }
         }
         ShowTextTips(nDamage.ToString());

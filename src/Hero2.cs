@@ -13,7 +13,7 @@ public class Hero2 : MonoBehaviour
     public bool m_bCurLR;
     private float m_fAttackCD = 0.0f;
     public int m_nHeroID;
-    private int m_fMaxW = 3;
+    private int m_nMaxW = 3;
     private int m_nCurOrder;
     public Animator m_pAnimator = null;
     public Vector2 m_vQDpos;
@@ -236,28 +236,28 @@ public class Hero2 : MonoBehaviour
         Hero enemyHero = pEnemy.GetComponent<Hero>();
         HeroData tHeroData = GetHeroData();
         HeroData tEnemyData = enemyHero.GetHeroData();
-        EffectData tHealData = HippieManager.Instance.m_pConfigManage.GetHaloValue(11, m_bEnemy);
-        if(tHealData.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tHealData.fValue){
+        EffectData tDodge = HippieManager.Instance.m_pConfigManage.GetHaloValue(11, m_bEnemy);
+        if(tDodge.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tDodge.fValue){
             nDamage = 0;
-            HippieManager.Instance.AddNews(strHc + tHealData.strDes);
+            HippieManager.Instance.AddNews(strHc + tDodge.strDes);
 
             ShowTextTips(nDamage.ToString());
             return;
         }
-        EffectData tHealData2 = HippieManager.Instance.m_pConfigManage.GetHaloValue(6, !m_bEnemy);
-        if(tHealData2.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tHealData2.fValue){
+        EffectData tCrit = HippieManager.Instance.m_pConfigManage.GetHaloValue(6, !m_bEnemy);
+        if(tCrit.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tCrit.fValue){
             nDamage *= 2;
-            HippieManager.Instance.AddNews(strHc + tHealData2.strDes);
-            EffectData tHealData4 = HippieManager.Instance.m_pConfigManage.GetHaloValue(4, !m_bEnemy);
-            if(tHealData4.fValue > 0){
-                nDamage += (int)(nDamage * tHealData4.fValue / 100f);
-                HippieManager.Instance.AddNews(strHc + tHealData4.strDes);
+            HippieManager.Instance.AddNews(strHc + tCrit.strDes);
+            EffectData tRage = HippieManager.Instance.m_pConfigManage.GetHaloValue(4, !m_bEnemy);
+            if(tRage.fValue > 0){
+                nDamage += (int)(nDamage * tRage.fValue / 100f);
+                HippieManager.Instance.AddNews(strHc + tRage.strDes);
             }
         }
-        EffectData tHealData3 = HippieManager.Instance.m_pConfigManage.GetHaloValue(13, !m_bEnemy);
-        if(tHealData3.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tHealData3.fValue){
+        EffectData tCripple = HippieManager.Instance.m_pConfigManage.GetHaloValue(13, !m_bEnemy);
+        if(tCripple.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tCripple.fValue){
             nDamage *= 11;
-            HippieManager.Instance.AddNews(strHc + tHealData3.strDes);
+            HippieManager.Instance.AddNews(strHc + tCripple.strDes);
         }
 
         // Judged from the attacker's side: 1 means the attacker counters this unit and deals more.
@@ -278,10 +278,10 @@ public class Hero2 : MonoBehaviour
         }
         if(nKZState == 1){
             nDamage = (int)(nDamage * 1.3f);
-            EffectData tHealData5 = HippieManager.Instance.m_pConfigManage.GetHaloValue(2, !m_bEnemy);
-            if(tHealData5.fValue > 0){
-                nDamage += (int)(nDamage * tHealData5.fValue / 100f);
-                HippieManager.Instance.AddNews(strHc + tHealData5.strDes);
+            EffectData tCounter = HippieManager.Instance.m_pConfigManage.GetHaloValue(2, !m_bEnemy);
+            if(tCounter.fValue > 0){
+                nDamage += (int)(nDamage * tCounter.fValue / 100f);
+                HippieManager.Instance.AddNews(strHc + tCounter.strDes);
             }
         }else if(nKZState == 2){
             nDamage = (int)(nDamage * 0.7f);
@@ -312,27 +312,27 @@ public class Hero2 : MonoBehaviour
             ObjectEventDispatcher.dispatcher.dispatchEvent(mUEvent, this);
             HippieManager.Instance.AddNews(strNews);
             HippieManager.Instance.m_pSoundManager.PlaySoundEffect("Sound/UI/coin2");
-            EffectData tHealData5 = HippieManager.Instance.m_pConfigManage.GetHaloValue(14, m_bEnemy);
-            if(tHealData5.fValue > 0){
+            EffectData tRally = HippieManager.Instance.m_pConfigManage.GetHaloValue(14, m_bEnemy);
+            if(tRally.fValue > 0){
                 //死亡触发光环
                 if(m_bEnemy){
                     for(int i = 0; i < HippieManager.Instance.m_tPrewarData.vEnemyData.Count; i++){
                         HeroData tHeroData4 = HippieManager.Instance.m_tPrewarData.vEnemyData[i];
-                        if(tHeroData4.nHalon1 == tHealData5.nID || tHeroData4.nHalon2 == tHealData5.nID){
-                            tHeroData4.nAttack += (int)(tHeroData4.nAttack * tHealData5.fValue / 100f);
+                        if(tHeroData4.nHalon1 == tRally.nID || tHeroData4.nHalon2 == tRally.nID){
+                            tHeroData4.nAttack += (int)(tHeroData4.nAttack * tRally.fValue / 100f);
                             HippieManager.Instance.m_tPrewarData.vEnemyData[i] = tHeroData4;
                         }
                     }
                 }else{
                     for(int i = 0; i < HippieManager.Instance.m_tPrewarData.vHeroData.Count; i++){
                         HeroData tHeroData4 = HippieManager.Instance.m_tPrewarData.vHeroData[i];
-                        if(tHeroData4.nHalon1 == tHealData5.nID || tHeroData4.nHalon2 == tHealData5.nID){
-                            tHeroData4.nAttack += (int)(tHeroData4.nAttack * tHealData5.fValue / 100f);
+                        if(tHeroData4.nHalon1 == tRally.nID || tHeroData4.nHalon2 == tRally.nID){
+                            tHeroData4.nAttack += (int)(tHeroData4.nAttack * tRally.fValue / 100f);
                             HippieManager.Instance.m_tPrewarData.vHeroData[i] = tHeroData4;
                         }
                     }
                 }
-                HippieManager.Instance.AddNews(strHc + tHealData5.strDes);
+                HippieManager.Instance.AddNews(strHc + tRally.strDes);
             }
         }
         ShowTextTips(nDamage.ToString());

@@ -39,13 +39,13 @@ public class HeroTips : MonoBehaviour {
 
 
         int nAttribute = m_tOneItemData.tHeroData.nAttribute;
-        // kj and jz are the two related attributes shown on either side of the hero's own
+        // kj and kz are the two related attributes shown on either side of the hero's own
         // attribute. Attribute ids are 1-based into m_vStr5H.
         int kj = HippieManager.Instance.m_pConfigManage.GetKJAttribute(nAttribute);
-        int jz = HippieManager.Instance.m_pConfigManage.GetKZAttribute(nAttribute);
+        int kz = HippieManager.Instance.m_pConfigManage.GetKZAttribute(nAttribute);
         m_pSX.Find("a").GetComponent<Image>().sprite = Resources.Load(string.Format("UI/{0}", kj) , typeof(Sprite)) as Sprite;
         m_pSX.Find("b").GetComponent<Image>().sprite = Resources.Load(string.Format("UI/{0}", nAttribute), typeof(Sprite)) as Sprite;
-        m_pSX.Find("c").GetComponent<Image>().sprite = Resources.Load(string.Format("UI/{0}", jz), typeof(Sprite)) as Sprite;
+        m_pSX.Find("c").GetComponent<Image>().sprite = Resources.Load(string.Format("UI/{0}", kz), typeof(Sprite)) as Sprite;
 
         // Looks up config stats at level+1 so each row shows the current value next to the next
         // one.
@@ -78,7 +78,7 @@ public class HeroTips : MonoBehaviour {
         string str = string.Format(tCSVHaloData.strDes, "(" + tCSVHaloData.vValue[0].ToString() + "/" + tCSVHaloData.vValue[1].ToString() + "/" + tCSVHaloData.vValue[2].ToString() + ")");
         strDes = string.Format(strDes
             , HippieManager.Instance.m_pConfigManage.m_vStr5H[nAttribute - 1]
-            , HippieManager.Instance.m_pConfigManage.m_vStr5H[jz - 1]
+            , HippieManager.Instance.m_pConfigManage.m_vStr5H[kz - 1]
             , HippieManager.Instance.m_pConfigManage.m_vStr5H[kj - 1]
             , tCSVHaloData.strName
             , tCSVHaloData.strName
@@ -212,15 +212,15 @@ public class HeroTips : MonoBehaviour {
             {
                 // SaveHeroData is copied out, changed, and written back, as the write-back implies
                 // a value type.
-                SaveHeroData yy = HippieManager.Instance.m_tUserData.vHeroData[i];
-                yy.nLv++;
-                HippieManager.Instance.m_tUserData.vHeroData[i] = yy;
+                SaveHeroData tSaveHeroData = HippieManager.Instance.m_tUserData.vHeroData[i];
+                tSaveHeroData.nLv++;
+                HippieManager.Instance.m_tUserData.vHeroData[i] = tSaveHeroData;
 
                 HippieManager.Instance.m_SaveData.UnAddMaterialCount(id, material);
                 HippieManager.Instance.m_SaveData.SaveJson();
 
                 // Rebuilds the panel from the saved data so the new level and costs show at once.
-                m_tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(3, 0, 0, 0, yy.nUid);
+                m_tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(3, 0, 0, 0, tSaveHeroData.nUid);
                 SetItemData(m_tOneItemData);
                 HippieManager.Instance.ShowTextTips("升级成功！");
                 break;

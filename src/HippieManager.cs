@@ -28,7 +28,7 @@ public class HippieManager : MonoBehaviour
     public Boss m_pBoss;
     public BattleUI m_pBattleUI; //挑战界面
     //------------------------------------------------------------
-    public void TestMethod()
+    public void InitGame()
     {
         //      对象存储
         m_tPrewarData = new PrewarData();
@@ -73,8 +73,8 @@ public class HippieManager : MonoBehaviour
     public void OnShowResurrection()
     {
         Transform pUI = GameObject.Find("Canvas").transform.Find("UI");
-        GameObject pIllustrate = Instantiate(Resources.Load("Prefabs/UI/Resurrection")) as GameObject;
-        pIllustrate.transform.SetParent(pUI, false);
+        GameObject pResurrectionObj = Instantiate(Resources.Load("Prefabs/UI/Resurrection")) as GameObject;
+        pResurrectionObj.transform.SetParent(pUI, false);
     }
 
     public static HippieManager _instance;
@@ -171,9 +171,9 @@ public class HippieManager : MonoBehaviour
         {
             GameObject.Destroy(pUI.GetChild(i).gameObject);
         }
-        GameObject pSetUIPrefab = Instantiate(Resources.Load("Prefabs/UI/MainUI")) as GameObject;
-        pSetUIPrefab.transform.SetParent(pUI, false);
-        pSetUIPrefab.name = "MainUI";
+        GameObject pMainUIObj = Instantiate(Resources.Load("Prefabs/UI/MainUI")) as GameObject;
+        pMainUIObj.transform.SetParent(pUI, false);
+        pMainUIObj.name = "MainUI";
     }
 
     public void ShowBattleUI()
@@ -183,9 +183,9 @@ public class HippieManager : MonoBehaviour
         {
             GameObject.Destroy(pUI.GetChild(i).gameObject);
         }
-        GameObject pSetUIPrefab = Instantiate(Resources.Load("Prefabs/UI/BattleUI")) as GameObject;
-        pSetUIPrefab.transform.SetParent(pUI, false);
-        m_pBattleUI = pSetUIPrefab.transform.GetComponent<BattleUI>();
+        GameObject pBattleUIObj = Instantiate(Resources.Load("Prefabs/UI/BattleUI")) as GameObject;
+        pBattleUIObj.transform.SetParent(pUI, false);
+        m_pBattleUI = pBattleUIObj.transform.GetComponent<BattleUI>();
     }
 
     public VideoAd m_pVideoAd;
@@ -243,9 +243,9 @@ public class HippieManager : MonoBehaviour
     {
         RemoveMiniUI();
         Transform pUI = GameObject.Find("Canvas").transform.Find("UI");
-        GameObject pCongratulationsObj = Instantiate(Resources.Load("Prefabs/UI/ChoiceHeroList")) as GameObject;
-        pCongratulationsObj.transform.SetParent(pUI, false);
-        pCongratulationsObj.GetComponent<ChoiceHeroList>().SetOneItemTouchDelegate(pOneItemTouchDelegate, nChoiceHeroID);
+        GameObject pChoiceHeroListObj = Instantiate(Resources.Load("Prefabs/UI/ChoiceHeroList")) as GameObject;
+        pChoiceHeroListObj.transform.SetParent(pUI, false);
+        pChoiceHeroListObj.GetComponent<ChoiceHeroList>().SetOneItemTouchDelegate(pOneItemTouchDelegate, nChoiceHeroID);
     }
 
     /// <summary>
@@ -291,27 +291,27 @@ public class HippieManager : MonoBehaviour
     public void ShowSettlement(bool bWin, List<OneItemData> tList)
     {
         Transform pUI = GameObject.Find("Canvas").transform.Find("UI");
-        GameObject pCongratulationsObj = Instantiate(Resources.Load("Prefabs/UI/Settlement")) as GameObject;
-        pCongratulationsObj.transform.SetParent(pUI, false);
-        pCongratulationsObj.GetComponent<Settlement>().UpdateList(tList, bWin);
+        GameObject pSettlementObj = Instantiate(Resources.Load("Prefabs/UI/Settlement")) as GameObject;
+        pSettlementObj.transform.SetParent(pUI, false);
+        pSettlementObj.GetComponent<Settlement>().UpdateList(tList, bWin);
     }
 
     //显示英雄提示信息
     public void ShowTips(OneItemData oneItemData)
     {
         Transform pUI = GameObject.Find("Canvas").transform.Find("UI");
-        GameObject pCongratulationsObj = Instantiate(Resources.Load("Prefabs/UI/HeroTips")) as GameObject;
-        pCongratulationsObj.transform.SetParent(pUI, false);
-        pCongratulationsObj.GetComponent<HeroTips>().SetItemData(oneItemData);
+        GameObject pHeroTipsObj = Instantiate(Resources.Load("Prefabs/UI/HeroTips")) as GameObject;
+        pHeroTipsObj.transform.SetParent(pUI, false);
+        pHeroTipsObj.GetComponent<HeroTips>().SetItemData(oneItemData);
     }
 
     //显示高级英雄招募界面
     public void OnAdvancedHeroList(OneItemData oneItemData)
     {
         Transform pUI = GameObject.Find("Canvas").transform.Find("UI");
-        GameObject pCongratulationsObj = Instantiate(Resources.Load("Prefabs/UI/AdvancedHeroList")) as GameObject;
-        pCongratulationsObj.transform.SetParent(pUI, false);
-        pCongratulationsObj.GetComponent<AdvancedHeroList>().SetItemData(oneItemData);
+        GameObject pAdvancedHeroListObj = Instantiate(Resources.Load("Prefabs/UI/AdvancedHeroList")) as GameObject;
+        pAdvancedHeroListObj.transform.SetParent(pUI, false);
+        pAdvancedHeroListObj.GetComponent<AdvancedHeroList>().SetItemData(oneItemData);
     }
 
     //显示离线挂机提示
@@ -417,22 +417,22 @@ public class HippieManager : MonoBehaviour
             if (pTarget.GetComponent<OneItem>().GetOneItemData().tHeroData.nAttribute == nEID)
             {//属性相同吸收
                 GameObject pPrefab = Resources.Load(string.Format("Prefabs/NL/NL_{0}", nEID)) as GameObject;
-                GameObject pShop = Instantiate(pPrefab) as GameObject;
-                pShop.transform.SetParent(pUI, false);
-                pShop.transform.position = pos;
-                pShop.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-                pShop.transform.DOScale(new Vector3(1f, 1f, 1f), 0.3f);
+                GameObject pNL = Instantiate(pPrefab) as GameObject;
+                pNL.transform.SetParent(pUI, false);
+                pNL.transform.position = pos;
+                pNL.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+                pNL.transform.DOScale(new Vector3(1f, 1f, 1f), 0.3f);
                 Sequence pSequence = DOTween.Sequence();
 
                 Vector3 targetPos = pTarget.position;
                 // A random 0 to 0.2s delay staggers pickups so they don't all land together.
                 pSequence.AppendInterval(UnityEngine.Random.Range(0, 0.2f));
 
-                pSequence.Append(pShop.transform.DOJump(targetPos, 1f, 1, 0.3f));
+                pSequence.Append(pNL.transform.DOJump(targetPos, 1f, 1, 0.3f));
                 pSequence.OnComplete(
                 delegate
                 {
-                    Destroy(pShop);
+                    Destroy(pNL);
                 });
             }
         }
@@ -448,24 +448,24 @@ public class HippieManager : MonoBehaviour
 
         GameObject pPrefab = Resources.Load(string.Format("Prefabs/NL/NL_{0}", nEID)) as GameObject;
 
-        GameObject pShop = Instantiate(pPrefab) as GameObject;
+        GameObject pNL = Instantiate(pPrefab) as GameObject;
 
-        pShop.transform.SetParent(pUI, false);
-        pShop.transform.position = bePos;
+        pNL.transform.SetParent(pUI, false);
+        pNL.transform.position = bePos;
 
-        pShop.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-        pShop.transform.DOScale(new Vector3(1f, 1f, 1f), 0.3f);
+        pNL.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+        pNL.transform.DOScale(new Vector3(1f, 1f, 1f), 0.3f);
 
         Sequence pSequence = DOTween.Sequence();
 
         pSequence.AppendInterval(UnityEngine.Random.Range(0, 0.1f));
 
-        pSequence.Append(pShop.transform.DOJump(endpos, 1f, 1, 0.3f));
+        pSequence.Append(pNL.transform.DOJump(endpos, 1f, 1, 0.3f));
         pSequence.AppendCallback(tweenCallback);
         pSequence.OnComplete(
         delegate
         {
-            Destroy(pShop);
+            Destroy(pNL);
         });
     }
 }

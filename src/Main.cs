@@ -41,7 +41,7 @@ public class Main : MonoBehaviour
         }
         Debug.Log("screenHeight" + screenHeight + screenWidth);
 
-        // The scale and size difference are stored before TestMethod so screens built at start-up
+        // The scale and size difference are stored before InitGame so screens built at start-up
         // can read them.
         HippieManager.Instance.m_fPosScale = fPosScale;
         HippieManager.Instance.m_vSizeDifference = vShowSize;
@@ -49,7 +49,7 @@ public class Main : MonoBehaviour
         //显示Loading
         HippieManager.Instance.ShowLoading(true);
 
-        HippieManager.Instance.TestMethod();
+        HippieManager.Instance.InitGame();
     }
 
     // Use this for initialization

@@ -16,7 +16,7 @@ public class MiniEnemy : MonoBehaviour
     //攻击CD
     private float m_fAttackCD = 0;
     //移动速度
-    private int m_fMaxW = 3; //最多来回次数
+    private int m_nMaxW = 3; //最多来回次数
     private float m_fSpeed = 0.5f;
     //骨骼
     public Animator m_pAnimator;

@@ -202,11 +202,11 @@ public class OneItem : MonoBehaviour
 			// A later proc overwrites strTips, so only the last effect's label is shown.
 			strTips = "暴击";
 			nMaxAttack *= 2;
-			EffectData tBees = HippieManager.Instance.m_pConfigManage.GetHaloValue((int)HEROGH.HALO_SL, false);
-			if (tBees.fValue > 0)
+			EffectData tRage = HippieManager.Instance.m_pConfigManage.GetHaloValue((int)HEROGH.HALO_SL, false);
+			if (tRage.fValue > 0)
 			{
 				strTips = "狂暴";
-				nMaxAttack += (int)(nMaxAttack * tBees.fValue / 100);
+				nMaxAttack += (int)(nMaxAttack * tRage.fValue / 100);
 			}
 		}
 		EffectData tDA = HippieManager.Instance.m_pConfigManage.GetHaloValue((int)HEROGH.HALO_DA, false);
@@ -235,11 +235,11 @@ public class OneItem : MonoBehaviour
 		Vector3 vEnd = HippieManager.Instance.m_pBattleUI.m_pHPP_Text.transform.position;
 		vEnd.x -= 4;
 
-		EffectData tBees = HippieManager.Instance.m_pConfigManage.GetHaloValue((int)HEROGH.HALO_ZF, false);
-		if (tBees.fValue > 0)
+		EffectData tBlessing = HippieManager.Instance.m_pConfigManage.GetHaloValue((int)HEROGH.HALO_ZF, false);
+		if (tBlessing.fValue > 0)
 		{
 			strTips = "祝福";
-			nMaxAttack += (int)(nMaxAttack * tBees.fValue/100);
+			nMaxAttack += (int)(nMaxAttack * tBlessing.fValue/100);
 		}
 		ShowTextTips(strTips, tHeroData.nAttribute);
 

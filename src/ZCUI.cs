@@ -100,13 +100,13 @@ public class ZCUI : MonoBehaviour
         HippieManager.Instance.m_tPrewarData.tBossData = HippieManager.Instance.m_pConfigManage.GetBossData(nLv);
 
         int nHP = 0;
-        int nBosshalo = 0;
-        int nBossHalo1 = 0;
+        int nCount5 = 0;
+        int nCount2 = 0;
 
-        bool bHalo3 = false;
-        bool bHalo4 = false;
-        bool bHalo5 = false;
-        bool halo1 = false;
+        bool bHas5 = false;
+        bool bHas4 = false;
+        bool bHas1 = false;
+        bool bHas2 = false;
 
         float fRatio = 0;
 
@@ -121,21 +121,21 @@ public class ZCUI : MonoBehaviour
 
             if(HippieManager.Instance.m_tPrewarData.vHeroData[i].nAttribute == 2)
             {
-                nBossHalo1++;
-                halo1 = true;
+                nCount2++;
+                bHas2 = true;
             }
             else if(HippieManager.Instance.m_tPrewarData.vHeroData[i].nAttribute == 5)
             {
-                bHalo3 = true;
-                nBosshalo++;
+                bHas5 = true;
+                nCount5++;
             }
             else if (HippieManager.Instance.m_tPrewarData.vHeroData[i].nAttribute == 4)
             {
-                bHalo4 = true;
+                bHas4 = true;
             }
             else if (HippieManager.Instance.m_tPrewarData.vHeroData[i].nAttribute == 1)
             {
-                bHalo5 = true;
+                bHas1 = true;
             }
 
             if(HippieManager.Instance.m_pConfigManage.GetKJAttribute(HippieManager.Instance.m_tPrewarData.tBossData.nAttribute) == HippieManager.Instance.m_tPrewarData.vHeroData[i].nAttribute)
@@ -157,42 +157,42 @@ public class ZCUI : MonoBehaviour
         // truncation.
         HippieManager.Instance.m_tPrewarData.tBossData.nAttack = (int)(HippieManager.Instance.m_tPrewarData.tBossData.nAttack * fRatio / 6f);
 
-        int BossHalo1 = HippieManager.Instance.m_tPrewarData.tBossData.nHalon1;
+        int nBossHalo = HippieManager.Instance.m_tPrewarData.tBossData.nHalon1;
 
         // Halo 16 multiplies attack by one more than the number of attribute-2 heroes, so two such
         // heroes triple it. Halo 21 does the same to HP with attribute 5.
-        if(BossHalo1 == 16)
+        if(nBossHalo == 16)
         {
-            HippieManager.Instance.m_tPrewarData.tBossData.nAttack *= (nBossHalo1 + 1);
+            HippieManager.Instance.m_tPrewarData.tBossData.nAttack *= (nCount2 + 1);
         }
-        else if (BossHalo1 == 20)
+        else if (nBossHalo == 20)
         {
-            if(bHalo3)
+            if(bHas5)
             {
                 HippieManager.Instance.m_tPrewarData.tBossData.nAttack *= 2;
             }
         }
-        else if (BossHalo1 == 21)
+        else if (nBossHalo == 21)
         {
-            HippieManager.Instance.m_tPrewarData.tBossData.nCurHP *= (nBosshalo + 1);
+            HippieManager.Instance.m_tPrewarData.tBossData.nCurHP *= (nCount5 + 1);
         }
-        else if (BossHalo1 == 24)
+        else if (nBossHalo == 24)
         {
-            if(bHalo4)
+            if(bHas4)
             {
                 HippieManager.Instance.m_tPrewarData.tBossData.nAttack *= 2;
             }
         }
-        else if (BossHalo1 == 27)
+        else if (nBossHalo == 27)
         {
-            if(bHalo5)
+            if(bHas1)
             {
                 HippieManager.Instance.m_tPrewarData.tBossData.nAttack *= 2;
             }
         }
-        else if (BossHalo1 == 30)
+        else if (nBossHalo == 30)
         {
-            if(halo1)
+            if(bHas2)
             {
                 HippieManager.Instance.m_tPrewarData.tBossData.nAttack *= 2;
             }
