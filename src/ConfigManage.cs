@@ -153,7 +153,7 @@ public class ConfigManage
 
     public OneItemData GetOneItemData(SaveHeroData tSaveHeroData)
     {
-        return GetOneItemData(3, tSaveHeroData.nId, tSaveHeroData.nLv, tSaveHeroData.nClass, tSaveHeroData.nUid);
+        return GetOneItemData((int)OBJITEM.HERO, tSaveHeroData.nId, tSaveHeroData.nLv, tSaveHeroData.nClass, tSaveHeroData.nUid);
     }
 
     //已激活的光环，没有则fValue为0

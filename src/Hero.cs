@@ -211,11 +211,11 @@ public class Hero : MonoBehaviour
         }
         // Aura 6 is read for the attacker's side (!m_bEnemy), unlike the dodge aura, which is read
         // for the defender's side.
-        EffectData tCrit = HippieManager.Instance.m_pConfigManage.GetHaloValue(6, !m_bEnemy);
+        EffectData tCrit = HippieManager.Instance.m_pConfigManage.GetHaloValue((int)HEROGH.HALO_DT, !m_bEnemy);
         if(tCrit.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tCrit.fValue){
             nDamage *= 2;
             HippieManager.Instance.AddNews(strHc + tCrit.strDes);
-            EffectData tRage = HippieManager.Instance.m_pConfigManage.GetHaloValue(4, !m_bEnemy);
+            EffectData tRage = HippieManager.Instance.m_pConfigManage.GetHaloValue((int)HEROGH.HALO_SL, !m_bEnemy);
             if(tRage.fValue > 0){
                 // Aura 4 only adds on top of a crit; with 100 damage, a crit gives 200, and 25
                 // percent more gives 250.
@@ -223,7 +223,7 @@ public class Hero : MonoBehaviour
                 HippieManager.Instance.AddNews(strHc + tRage.strDes);
             }
         }
-        EffectData tCripple = HippieManager.Instance.m_pConfigManage.GetHaloValue(13, !m_bEnemy);
+        EffectData tCripple = HippieManager.Instance.m_pConfigManage.GetHaloValue((int)HEROGH.HALO_DA, !m_bEnemy);
         if(tCripple.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tCripple.fValue){
             // This roll is separate and stacks with a crit; 100 damage could become 2200 before
             // the element step.

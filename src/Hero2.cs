@@ -244,17 +244,17 @@ public class Hero2 : MonoBehaviour
             ShowTextTips(nDamage.ToString());
             return;
         }
-        EffectData tCrit = HippieManager.Instance.m_pConfigManage.GetHaloValue(6, !m_bEnemy);
+        EffectData tCrit = HippieManager.Instance.m_pConfigManage.GetHaloValue((int)HEROGH.HALO_DT, !m_bEnemy);
         if(tCrit.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tCrit.fValue){
             nDamage *= 2;
             HippieManager.Instance.AddNews(strHc + tCrit.strDes);
-            EffectData tRage = HippieManager.Instance.m_pConfigManage.GetHaloValue(4, !m_bEnemy);
+            EffectData tRage = HippieManager.Instance.m_pConfigManage.GetHaloValue((int)HEROGH.HALO_SL, !m_bEnemy);
             if(tRage.fValue > 0){
                 nDamage += (int)(nDamage * tRage.fValue / 100f);
                 HippieManager.Instance.AddNews(strHc + tRage.strDes);
             }
         }
-        EffectData tCripple = HippieManager.Instance.m_pConfigManage.GetHaloValue(13, !m_bEnemy);
+        EffectData tCripple = HippieManager.Instance.m_pConfigManage.GetHaloValue((int)HEROGH.HALO_DA, !m_bEnemy);
         if(tCripple.fValue > 0 && UnityEngine.Random.Range(0, 100) <= tCripple.fValue){
             nDamage *= 11;
             HippieManager.Instance.AddNews(strHc + tCripple.strDes);

@@ -116,7 +116,7 @@ public class HeroTips : MonoBehaviour {
     {
         // Reloads the hero by uid after an update. A uid of 0 means the hero is gone, so the panel
         // is left unchanged.
-        m_tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(3, 0, 0, 0, m_tOneItemData.tHeroData.nUid);
+        m_tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData((int)OBJITEM.HERO, 0, 0, 0, m_tOneItemData.tHeroData.nUid);
         if (m_tOneItemData.tHeroData.nUid > 0)
         {
             SetItemData(m_tOneItemData);
@@ -220,7 +220,7 @@ public class HeroTips : MonoBehaviour {
                 HippieManager.Instance.m_SaveData.SaveJson();
 
                 // Rebuilds the panel from the saved data so the new level and costs show at once.
-                m_tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(3, 0, 0, 0, tSaveHeroData.nUid);
+                m_tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData((int)OBJITEM.HERO, 0, 0, 0, tSaveHeroData.nUid);
                 SetItemData(m_tOneItemData);
                 HippieManager.Instance.ShowTextTips("升级成功！");
                 break;

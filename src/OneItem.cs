@@ -83,7 +83,7 @@ public class OneItem : MonoBehaviour
 			m_pCount.text = "x" + m_tOneItemData.nCount.ToString();
 			m_pClass.color = HippieManager.Instance.m_pConfigManage.GetClassColor(1);
 		}
-        else if (m_tOneItemData.nMainType == 3)
+        else if (m_tOneItemData.nMainType == (int)OBJITEM.HERO)
         {
 			m_pClass.color = HippieManager.Instance.m_pConfigManage.GetClassColor(m_tOneItemData.tHeroData.nClass);
 			m_pLv.text = "Lv" + m_tOneItemData.tHeroData.nLv.ToString();

@@ -63,7 +63,7 @@ public class ZCUI : MonoBehaviour
 
             HeroData tBossData = HippieManager.Instance.m_pConfigManage.GetBossData(i);
 
-            OneItemData tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData(3, tBossData.nId, tBossData.nLv, tBossData.nClass, 0);
+            OneItemData tOneItemData = HippieManager.Instance.m_pConfigManage.GetOneItemData((int)OBJITEM.HERO, tBossData.nId, tBossData.nLv, tBossData.nClass, 0);
             tOneItemData.tHeroData = tBossData;
             pOneItem.GetComponent<ZCItem>().m_nId = i;
             pOneItem.GetComponent<ZCItem>().SetTouchBC(OnTouchItem);
