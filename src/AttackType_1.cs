@@ -119,7 +119,6 @@ public class AttackType_1 : MonoBehaviour
     }
     private void CheckActionComplete()
     {
-        int nState = m_pHero.GetActionState();
         AnimatorStateInfo info =  m_pHero.m_pAnimator.GetCurrentAnimatorStateInfo(0);
         // normalizedTime above 1 means the clip has played through at least once. The state-name
         // check keeps a leftover move or idle clip from ending the attack.

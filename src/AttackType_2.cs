@@ -31,7 +31,6 @@ public class AttackType_2 : MonoBehaviour
     {
         m_pHero.m_vTargetList = new List<Transform>();
         //找到下阵前两名
-        int nCount = m_pHero.GetCurOrder();
        
         //找阵营目标
         Transform pGameScene = GameObject.Find("GameScene").transform;
@@ -51,7 +50,6 @@ public class AttackType_2 : MonoBehaviour
                 {
                     continue;
                 }
-                int nC = pObj.GetComponent<Hero>().GetCurOrder();
                 m_pHero.m_vTargetList.Add(pObj);
                 // Stops after two targets. With fewer living opponents, the list just holds
                 // however many were found.
@@ -82,7 +80,6 @@ public class AttackType_2 : MonoBehaviour
     }
     private void CheckActionComplete()
     {
-        int nState = m_pHero.GetActionState();
         AnimatorStateInfo info = m_pHero.m_pAnimator.GetCurrentAnimatorStateInfo(0);
         if (info.normalizedTime > 1.0f)
         {

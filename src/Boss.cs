@@ -70,7 +70,6 @@ public class Boss : MonoBehaviour
     }
     private void CheckActionComplete()
     {
-        int nState = GetActionState();
         AnimatorStateInfo info = m_pAnimator.GetCurrentAnimatorStateInfo(0);
         // Uses >= 1, unlike the hero scripts which use > 1, so the boss returns to idle on the
         // exact frame the clip completes.
@@ -419,7 +418,7 @@ public class Boss : MonoBehaviour
         Transform pCanvasTransform = GameObject.Find("Canvas").transform;
         GameObject pOriginalTipsText = Resources.Load("Prefabs/UI/Battle/HareText2") as GameObject;
 
-        GameObject pTipsText = Instantiate(pOriginalTipsText) as GameObject;
+        GameObject pTipsText = Instantiate(pOriginalTipsText);
         pTipsText.transform.SetParent(pCanvasTransform, false);
 
         Vector3 vPos = transform.position;

@@ -90,7 +90,7 @@ public class DropGold : MonoBehaviour
             {
                 // Interior samples use t = 1/10 to 8/10. The jump from 0.8 straight to the end
                 // point makes the last step longer than the rest.
-                Vector3 pab = Bezier((float)t / (float)nCount , vP);
+                Vector3 pab = Bezier((float)t / nCount , vP);
                 vList.Add(pab);
             }         
         }

@@ -187,7 +187,6 @@ public class GameScene : MonoBehaviour
             Destroy(pEnemy.GetChild(i).gameObject);
         }
         // The fight always spawns exactly one boss.
-        int nLen= Random.Range(1, 3);
         for (int i = 0; i < 1; i++)
         {
             HeroData tH = HippieManager.Instance.m_tPrewarData.tBossData;
@@ -252,7 +251,6 @@ public class GameScene : MonoBehaviour
             // hero keeps its fixed slot.
             if (nId > 0)
             {
-                HeroData tH = tD.vHeroData[i];
                 GameObject pHero = Instantiate(Resources.Load(string.Format("Prefabs/Hero/Hero_{0}", tD.vHeroData[i].nId)) as GameObject);
                 pHero.transform.parent = pPlayerNpc;
                 pHero.transform.localPosition = vPos[i];
@@ -290,7 +288,6 @@ public class GameScene : MonoBehaviour
         {
             Destroy(pEnemy.GetChild(i).gameObject);
         }
-        PrewarData tD = HippieManager.Instance.m_tPrewarData;
 
         int[] vNpcID = { 7, 8, 9, 10 };
         // One small foe spawns per child under the Player group, with its type drawn from vNpcID.

@@ -276,7 +276,7 @@ public class Hero : MonoBehaviour
             string strNews = "";
             // Level 4 gives 40 gold for a dead enemy; a dead player unit pays half, 20, and 5
             // gives 25.
-            int nGold = (int)(tHeroData.nLv * 10);
+            int nGold = tHeroData.nLv * 10;
             if(m_bEnemy){
                 strNews += string.Format("<color=red>{0}</color>死亡获得<color=yellow>{1}</color>金币奖励", tHeroData.strName, nGold);
             }else{

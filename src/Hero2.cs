@@ -300,7 +300,7 @@ public class Hero2 : MonoBehaviour
             SetActionState(4);
             Destroy(this.gameObject, 2);
             string strNews = "";
-            int nGold = (int)(tHeroData.nLv * 10);
+            int nGold = tHeroData.nLv * 10;
             if(m_bEnemy){
                 strNews += string.Format("<color=red>{0}</color>死亡获得<color=yellow>{1}</color>金币奖励", tHeroData.strName, nGold);
             }else{
@@ -472,7 +472,6 @@ public class Hero2 : MonoBehaviour
     }
     //播放技能动作后回待机动作
     void CheckActionComplete(){
-        int nCurState = GetActionState();
         AnimatorStateInfo pSAnimStateIn = m_pAnimator.GetCurrentAnimatorStateInfo(0);
         // normalizedTime of 1 or more means the current clip has played at least once.
         if (pSAnimStateIn.normalizedTime >= 1)

@@ -120,7 +120,7 @@ public class HippieManager : MonoBehaviour
         }
 
         //调整大小
-        pText.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 100); ;
+        pText.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 100);
 
         // Pops to 1.1x in 0.1s while rising 60 units over 0.5s, waits 1.5s, then fades over 0.6s
         // and destroys itself.
@@ -353,7 +353,7 @@ public class HippieManager : MonoBehaviour
         int nGold = UnityEngine.Random.Range(2, 5);
         // Needs MainUI under BaseUI; with BattleUI showing instead, this Find returns null and the
         // next access throws.
-        Transform pTarget = GameObject.Find("Canvas").transform.Find("BaseUI").Find("MainUI").Find("Money"); ;
+        Transform pTarget = GameObject.Find("Canvas").transform.Find("BaseUI").Find("MainUI").Find("Money");
         for (int i = 0; i < nGold; i++)
         {
             GameObject pPrefab = Instantiate(Resources.Load("Prefabs/UI/DropGold")) as GameObject;
@@ -417,7 +417,7 @@ public class HippieManager : MonoBehaviour
             if (pTarget.GetComponent<OneItem>().GetOneItemData().tHeroData.nAttribute == nEID)
             {//属性相同吸收
                 GameObject pPrefab = Resources.Load(string.Format("Prefabs/NL/NL_{0}", nEID)) as GameObject;
-                GameObject pNL = Instantiate(pPrefab) as GameObject;
+                GameObject pNL = Instantiate(pPrefab);
                 pNL.transform.SetParent(pUI, false);
                 pNL.transform.position = pos;
                 pNL.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
@@ -448,7 +448,7 @@ public class HippieManager : MonoBehaviour
 
         GameObject pPrefab = Resources.Load(string.Format("Prefabs/NL/NL_{0}", nEID)) as GameObject;
 
-        GameObject pNL = Instantiate(pPrefab) as GameObject;
+        GameObject pNL = Instantiate(pPrefab);
 
         pNL.transform.SetParent(pUI, false);
         pNL.transform.position = bePos;

@@ -25,8 +25,7 @@ public class Main : MonoBehaviour
         if (hWScale < maxScaleWh - 0.1f)
         {          //  按照设置分辨率进行缩放  
             pUI.GetComponent<UnityEngine.UI.CanvasScaler>().matchWidthOrHeight = 1;
-            vShowSize = new Vector2((maxScaleWh / hWScale - 1) * 640, 0);
-            vShowSize = vShowSize; //(实际显示的分辨率-640)
+            vShowSize = new Vector2((maxScaleWh / hWScale - 1) * 640, 0); //(实际显示的分辨率-640)
             fPosScale = screenHeight / 1136;
         }
         else if (hWScale > maxScaleWh + 0.1f)

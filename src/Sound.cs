@@ -10,7 +10,7 @@ public class Sound : MonoBehaviour
 
     private void Awake()
     {
-        m_pSoundPlay = (AudioSource)transform.GetComponent<AudioSource>();
+        m_pSoundPlay = transform.GetComponent<AudioSource>();
 
     }
     void Start ()

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// A plain class. Init must run before PlaySoundEffect, and the scene needs a "SoundParent" object,
-/// or Find returns null and .gameObject throws.
+/// or Find returns null and the parenting throws.
 /// </summary>
 public class SoundManager
 {
@@ -25,7 +25,7 @@ public class SoundManager
         if (!m_bSound) {
                 return null;
         }
-        GameObject oSoundParent = GameObject.Find("SoundParent").gameObject;
+        GameObject oSoundParent = GameObject.Find("SoundParent");
         GameObject pSoundEffect = new GameObject();
         pSoundEffect.transform.parent   = oSoundParent.transform;
         pSoundEffect.AddComponent<AudioSource>();
@@ -41,7 +41,7 @@ public class SoundManager
     public void PlayBGM(string strBGM, bool bLoop = true)
     {
         StopBGM();
-        GameObject obj  = GameObject.Find("SoundParent").gameObject;
+        GameObject obj  = GameObject.Find("SoundParent");
         m_pBGM          = new GameObject();
         m_pBGM.transform.parent         = obj.transform;
         m_pBGM.AddComponent<AudioSource>();
@@ -58,7 +58,7 @@ public class SoundManager
 
     public void StopAllSoundEffect()
     {
-        for (int i = 0; i < vSoundEffect.ToArray().Length; i++)
+        for (int i = 0; i < vSoundEffect.Count; i++)
         {
             // Destroy is deferred to the end of the frame, so each sound's OnDestroy runs after
             // the Clear below and finds nothing to remove.
@@ -69,7 +69,7 @@ public class SoundManager
 
     public void StopSoundEffect(GameObject pObj)
     {
-        for (int i = 0; i < vSoundEffect.ToArray().Length; i++)
+        for (int i = 0; i < vSoundEffect.Count; i++)
         {
             if (pObj == vSoundEffect[i])
             {
